@@ -1,5 +1,3 @@
-using Velvevio.Dottest.Tool.Common.Result;
-
 namespace Velvevio.Dottest.Tool.App.Results
 {
     internal class EngineRunSummary : IEngineRunSummary
