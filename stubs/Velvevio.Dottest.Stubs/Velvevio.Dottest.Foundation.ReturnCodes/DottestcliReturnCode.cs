@@ -7,6 +7,7 @@ namespace Velvevio.Dottest.Foundation.ReturnCodes
     {
         Success = 0,
         UnhandledException = 1,
+        InvalidCommandLine = 3,
         DOTTESTCLI_TEST_IMPACT_CRITICAL_ERROR = 2
     }
 
