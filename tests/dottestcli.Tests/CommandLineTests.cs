@@ -8,7 +8,7 @@ namespace Velvevio.Dottest.Tool.App.Tests
 {
     public class CommandLineTests
     {
-        // Parses as the program does, through the command-line program base.
+        // Runs as the program does, through the command-line program base.
         private sealed class Program : AbstractCommandLineProgram<ToolCommandLineInterface>
         {
             public ToolCommandLineInterface Executed;
@@ -20,13 +20,11 @@ namespace Velvevio.Dottest.Tool.App.Tests
                 Executed = commandLine;
                 return 0;
             }
-
-            public string Usage => GetUsage();
         }
 
         private static ToolCommandLineInterface Parse(params string[] args)
         {
-            return new Program().GetCommandLine(args);
+            return TestCommandLine.Parse(args);
         }
 
         [Theory]
@@ -119,7 +117,7 @@ namespace Velvevio.Dottest.Tool.App.Tests
         [Fact]
         public void UsageShowsVisibleSchemasAndSwitchesOnly()
         {
-            string usage = new Program().Usage;
+            string usage = TestCommandLine.Usage;
 
             Assert.Contains("Analyzes solutions.", usage);
             Assert.Contains("-solution PATH", usage);

@@ -21,7 +21,10 @@ namespace Velvevio.Dottest.Logging
                 exception == null ? string.Empty : Environment.NewLine + exception);
             lock (_lock)
             {
-                File.AppendAllText(_path, entry + Environment.NewLine);
+                using (var writer = new StreamWriter(new FileStream(_path, FileMode.Append, FileAccess.Write, FileShare.ReadWrite)))
+                {
+                    writer.WriteLine(entry);
+                }
             }
         }
     }

@@ -45,6 +45,39 @@ namespace java.io
         }
     }
 
+    public abstract class OutputStream : IDisposable
+    {
+        protected OutputStream(Stream stream)
+        {
+            Stream = stream;
+        }
+
+        internal Stream Stream { get; }
+
+        public void close()
+        {
+            Stream.Dispose();
+        }
+
+        public void Dispose()
+        {
+            close();
+        }
+    }
+
+    public class ByteArrayOutputStream : OutputStream
+    {
+        public ByteArrayOutputStream()
+            : base(new MemoryStream())
+        {
+        }
+
+        public byte[] toByteArray()
+        {
+            return ((MemoryStream)Stream).ToArray();
+        }
+    }
+
     public class ByteArrayInputStream : InputStream
     {
         public ByteArrayInputStream(byte[] bytes)

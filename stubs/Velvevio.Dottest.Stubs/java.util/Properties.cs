@@ -49,6 +49,58 @@ namespace java.util
             }
         }
 
+        // Writes every pair in the same format, after the comments line and a date line.
+        public void store(java.io.OutputStream output, string comments)
+        {
+            var writer = new StreamWriter(output.Stream, Encoding.GetEncoding("ISO-8859-1"));
+            if (comments != null)
+            {
+                writer.Write("#" + comments + "\n");
+            }
+            writer.Write("#" + DateTime.Now.ToString("ddd MMM dd HH:mm:ss yyyy") + "\n");
+            var names = keys();
+            while (names.hasMoreElements())
+            {
+                string key = (string)names.nextElement();
+                writer.Write(Escape(key, true) + "=" + Escape(getProperty(key), false) + "\n");
+            }
+            writer.Flush();
+        }
+
+        private static string Escape(string text, bool isKey)
+        {
+            var escaped = new StringBuilder();
+            for (int i = 0; i < text.Length; i++)
+            {
+                char c = text[i];
+                switch (c)
+                {
+                    case '\\': escaped.Append("\\\\"); break;
+                    case '\t': escaped.Append("\\t"); break;
+                    case '\n': escaped.Append("\\n"); break;
+                    case '\r': escaped.Append("\\r"); break;
+                    case '\f': escaped.Append("\\f"); break;
+                    case '=': case ':': case '#': case '!':
+                        escaped.Append('\\').Append(c);
+                        break;
+                    case ' ':
+                        escaped.Append(isKey || i == 0 ? "\\ " : " ");
+                        break;
+                    default:
+                        if (c < 0x20 || c > 0x7e)
+                        {
+                            escaped.Append("\\u").Append(((int)c).ToString("X4"));
+                        }
+                        else
+                        {
+                            escaped.Append(c);
+                        }
+                        break;
+                }
+            }
+            return escaped.ToString();
+        }
+
         private static IEnumerable<string> LogicalLines(TextReader reader)
         {
             var logical = new StringBuilder();

@@ -1,31 +1,29 @@
-using Velvevio.Telnofen.Logging;
-using Velvevio.Telnofen.Tool.Common.Customization.Build.Logging.HintReporting;
-using Velvevio.Telnofen.Tool.Common.Services.ConfigurationService;
-using Velvevio.Telnofen.Tool.Common.Telemetry;
+using Velvevio.Dottest.Logging;
+using Velvevio.Dottest.Tool.Common.Telemetry;
 using System;
 
-namespace Velvevio.Telnofen.Tool.App.Telemetry
+namespace Velvevio.Dottest.Tool.App.Telemetry
 {
 	internal class TelemetryReporter
 	{
-		private TelnofenJavaProcess _javaProcess;
+		private DottestJavaProcess _javaProcess;
 
         private static readonly ILog LOG = Log.Get(typeof(TelemetryReporter));
 
-        public TelemetryReporter(TelnofenJavaProcess javaProcess)
+        public TelemetryReporter(DottestJavaProcess javaProcess)
         {
 			_javaProcess = javaProcess;
         }
 
-        public void ReportEvent(ITelnofenTelemetryEvent telemetryEvent)
+        public void ReportEvent(IDottestTelemetryEvent telemetryEvent)
 		{
 			try
 			{
-                var map = new com.velvevio.telnofen.messages.results.SerializableMapOfMaps();
+                var map = new com.velvevio.dottest.messages.results.SerializableMapOfMaps();
                 map.setMap(telemetryEvent.getProperties());
 
                 _javaProcess.SendRequestAsync(
-					new com.velvevio.telnofen.messages.telemetry.ReportTelemetryEventMessage(
+					new com.velvevio.dottest.messages.telemetry.ReportTelemetryEventMessage(
 						telemetryEvent.getName(),
 						telemetryEvent.getSimpleProperties(),
 						map,

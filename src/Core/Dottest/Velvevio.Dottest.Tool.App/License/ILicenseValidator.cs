@@ -1,7 +1,6 @@
 using java.util;
 using Velvevio.Dottest.Common.Api.Console;
 using Velvevio.Dottest.Common.Api.Progress;
-using Velvevio.Dottest.Common.Licensing;
 
 namespace Velvevio.Dottest.Tool.App.License
 {

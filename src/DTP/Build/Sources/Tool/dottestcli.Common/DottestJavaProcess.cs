@@ -24,7 +24,6 @@ using Velvevio.Dottest.Common.Api.Console;
 using System.Windows.Forms;
 using Velvevio.Dottest.Common.Primitives.Directories;
 using System.Globalization;
-using Velvevio.TestNET.Commands.Common;
 using System.Threading;
 using com.velvevio.dottest.messages.console;
 

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Velvevio.Dottest.Common;
 using Velvevio.Dottest.Common.Api.Console;
 using Velvevio.Dottest.Logging;
@@ -45,6 +46,35 @@ namespace Velvevio.Dottest.Tool.App.CommandLine
       }
 
       return valid;
+    }
+
+    internal bool VerifyTiaReferenceSwitches()
+    {
+      string reportPath = _commandLine.TiaReferenceReportPath;
+      string coveragePath = _commandLine.TiaReferenceCoveragePath;
+      if (reportPath == null && coveragePath == null)
+      {
+        return true;
+      }
+
+      IList<string> findings = reportPath == null
+        ? new List<string> { string.Format(Messages.TIA_MISSING_SWITCH, "-" + CommandLineSwitchesConsts.TiaReferenceReport, "-" + CommandLineSwitchesConsts.TiaReferenceCoverage) }
+        : coveragePath == null
+          ? new List<string> { string.Format(Messages.TIA_MISSING_SWITCH, "-" + CommandLineSwitchesConsts.TiaReferenceCoverage, "-" + CommandLineSwitchesConsts.TiaReferenceReport) }
+          : CheckTiaReferenceSwitches(reportPath, coveragePath);
+      if (findings.Count == 0)
+      {
+        return true;
+      }
+
+      new SetupProblems.SetupProblemReporter(_javaProcess).ReportGenericProblemError(
+        com.velvevio.dottest.messages.problems.GenericProblemMessage.TestImpactAnalysisProblemType, Messages.TIA_SWITCHES_MISCONFIGURED, findings.ToArray());
+      _console.Error(Messages.TIA_SWITCHES_MISCONFIGURED, MessageSeverity.ERROR);
+      foreach (string finding in findings)
+      {
+        _console.Error("    " + finding, MessageSeverity.ERROR);
+      }
+      return false;
     }
 
     private IList<string> CheckTiaReferenceSwitches(string tiaReferenceReportPath, string tiaReferenceCoveragePath)

@@ -3,6 +3,7 @@ using Velvevio.Dottest.Logging;
 using com.velvevio.dottest.messages.problems;
 using System.Linq;
 using com.velvevio.dottest.communicator;
+using Velvevio.Dottest.Tool.Common.SetupProblems;
 
 namespace Velvevio.Dottest.Tool.App.SetupProblems {
 

@@ -5,7 +5,7 @@ namespace Velvevio.Dottest.Tool.App.Java.Logging
 {
     class JavaLogWriterAdapter : ILogWriter
     {
-        private static readonly ILog LOG = Log.Get(string.Empty);
+        private static readonly ILog LOG = Velvevio.Dottest.Logging.Log.Get(string.Empty);
 
         public void log(string str)
         {

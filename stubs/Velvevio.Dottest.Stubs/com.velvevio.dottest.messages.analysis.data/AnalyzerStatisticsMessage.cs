@@ -1,0 +1,29 @@
+// Stand-in for the engine protocol's analyzer statistics: how long an analysis type ran.
+using System;
+using com.velvevio.dottest.communicator;
+
+namespace com.velvevio.dottest.messages.analysis.data
+{
+    [Serializable]
+    public class AnalyzerStatisticsMessage : AbstractMessage
+    {
+        private readonly int _analysisType;
+        private readonly long _milliseconds;
+
+        public AnalyzerStatisticsMessage(int analysisType, long milliseconds)
+        {
+            _analysisType = analysisType;
+            _milliseconds = milliseconds;
+        }
+
+        public int getAnalysisType()
+        {
+            return _analysisType;
+        }
+
+        public long getMilliseconds()
+        {
+            return _milliseconds;
+        }
+    }
+}

@@ -1,0 +1,39 @@
+// Stand-in for the engine protocol's notifications of results files for the engine to read:
+// metrics results and Roslyn rules results.
+using System;
+using com.velvevio.dottest.communicator;
+
+namespace com.velvevio.dottest.messages.metrics
+{
+    [Serializable]
+    public class ProcessMetricsResultsMessage : AbstractMessage
+    {
+        private string _metricsResultsPath;
+
+        public string getMetricsResultsPath()
+        {
+            return _metricsResultsPath;
+        }
+
+        public void setMetricsResultsPath(string metricsResultsPath)
+        {
+            _metricsResultsPath = metricsResultsPath;
+        }
+    }
+
+    [Serializable]
+    public class ProcessRoslynRulesResultsMessage : AbstractMessage
+    {
+        private string _roslynRulesResultsPath;
+
+        public string getRoslynRulesResultsPath()
+        {
+            return _roslynRulesResultsPath;
+        }
+
+        public void setRoslynRulesResultsPath(string roslynRulesResultsPath)
+        {
+            _roslynRulesResultsPath = roslynRulesResultsPath;
+        }
+    }
+}

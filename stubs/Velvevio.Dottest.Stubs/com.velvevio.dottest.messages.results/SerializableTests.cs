@@ -1,0 +1,416 @@
+// Stand-in for the engine protocol's serializable test results: test suites, their tests, the
+// cases of a parameterized test, and the failures of tests.
+using System;
+
+namespace com.velvevio.dottest.messages.results
+{
+    // A test class (fixture): its location, project and tests; relations are tags such as "pr" to ids.
+    [Serializable]
+    public class SerializableTestSuite
+    {
+        private string _id;
+        private string _name;
+        private string _file;
+        private int _startingLine;
+        private int _startingLineOffset;
+        private int _endingLine;
+        private int _endingLineOffset;
+        private java.util.Hashtable _relations;
+        private string _projectName;
+        private string _projectId;
+        private string _projectPath;
+        private string _projectRelativePath;
+        private string _projectDir;
+        private SerializableTest[] _children;
+
+        public string getId()
+        {
+            return _id;
+        }
+
+        public void setId(string id)
+        {
+            _id = id;
+        }
+
+        public string getName()
+        {
+            return _name;
+        }
+
+        public void setName(string name)
+        {
+            _name = name;
+        }
+
+        public string getFile()
+        {
+            return _file;
+        }
+
+        public void setFile(string file)
+        {
+            _file = file;
+        }
+
+        public int getStartingLine()
+        {
+            return _startingLine;
+        }
+
+        public void setStartingLine(int startingLine)
+        {
+            _startingLine = startingLine;
+        }
+
+        public int getStartingLineOffset()
+        {
+            return _startingLineOffset;
+        }
+
+        public void setStartingLineOffset(int startingLineOffset)
+        {
+            _startingLineOffset = startingLineOffset;
+        }
+
+        public int getEndingLine()
+        {
+            return _endingLine;
+        }
+
+        public void setEndingLine(int endingLine)
+        {
+            _endingLine = endingLine;
+        }
+
+        public int getEndingLineOffset()
+        {
+            return _endingLineOffset;
+        }
+
+        public void setEndingLineOffset(int endingLineOffset)
+        {
+            _endingLineOffset = endingLineOffset;
+        }
+
+        public java.util.Hashtable getRelations()
+        {
+            return _relations;
+        }
+
+        public void setRelations(java.util.Hashtable relations)
+        {
+            _relations = relations;
+        }
+
+        public string getProjectName()
+        {
+            return _projectName;
+        }
+
+        public void setProjectName(string projectName)
+        {
+            _projectName = projectName;
+        }
+
+        public string getProjectId()
+        {
+            return _projectId;
+        }
+
+        public void setProjectId(string projectId)
+        {
+            _projectId = projectId;
+        }
+
+        public string getProjectPath()
+        {
+            return _projectPath;
+        }
+
+        public void setProjectPath(string projectPath)
+        {
+            _projectPath = projectPath;
+        }
+
+        public string getProjectRelativePath()
+        {
+            return _projectRelativePath;
+        }
+
+        public void setProjectRelativePath(string projectRelativePath)
+        {
+            _projectRelativePath = projectRelativePath;
+        }
+
+        public string getProjectDir()
+        {
+            return _projectDir;
+        }
+
+        public void setProjectDir(string projectDir)
+        {
+            _projectDir = projectDir;
+        }
+
+        public SerializableTest[] getChildren()
+        {
+            return _children;
+        }
+
+        public void setChildren(SerializableTest[] children)
+        {
+            _children = children;
+        }
+    }
+
+    // A test of a suite; a parameterized test holds its cases as children. Status is the name of the test's status.
+    [Serializable]
+    public class SerializableTest
+    {
+        private string _id;
+        private string _name;
+        private string _file;
+        private int _startingLine;
+        private int _startingLineOffset;
+        private int _endingLine;
+        private int _endingLineOffset;
+        private java.util.Hashtable _relations;
+        private string _status;
+        private long _executionTime;
+        private SerializableTestSuite _parent;
+        private SerializableTestCase[] _children;
+
+        public string getId()
+        {
+            return _id;
+        }
+
+        public void setId(string id)
+        {
+            _id = id;
+        }
+
+        public string getName()
+        {
+            return _name;
+        }
+
+        public void setName(string name)
+        {
+            _name = name;
+        }
+
+        public string getFile()
+        {
+            return _file;
+        }
+
+        public void setFile(string file)
+        {
+            _file = file;
+        }
+
+        public int getStartingLine()
+        {
+            return _startingLine;
+        }
+
+        public void setStartingLine(int startingLine)
+        {
+            _startingLine = startingLine;
+        }
+
+        public int getStartingLineOffset()
+        {
+            return _startingLineOffset;
+        }
+
+        public void setStartingLineOffset(int startingLineOffset)
+        {
+            _startingLineOffset = startingLineOffset;
+        }
+
+        public int getEndingLine()
+        {
+            return _endingLine;
+        }
+
+        public void setEndingLine(int endingLine)
+        {
+            _endingLine = endingLine;
+        }
+
+        public int getEndingLineOffset()
+        {
+            return _endingLineOffset;
+        }
+
+        public void setEndingLineOffset(int endingLineOffset)
+        {
+            _endingLineOffset = endingLineOffset;
+        }
+
+        public java.util.Hashtable getRelations()
+        {
+            return _relations;
+        }
+
+        public void setRelations(java.util.Hashtable relations)
+        {
+            _relations = relations;
+        }
+
+        public string getStatus()
+        {
+            return _status;
+        }
+
+        public void setStatus(string status)
+        {
+            _status = status;
+        }
+
+        public long getExecutionTime()
+        {
+            return _executionTime;
+        }
+
+        public void setExecutionTime(long executionTime)
+        {
+            _executionTime = executionTime;
+        }
+
+        public SerializableTestSuite getParent()
+        {
+            return _parent;
+        }
+
+        public void setParent(SerializableTestSuite parent)
+        {
+            _parent = parent;
+        }
+
+        public SerializableTestCase[] getChildren()
+        {
+            return _children;
+        }
+
+        public void setChildren(SerializableTestCase[] children)
+        {
+            _children = children;
+        }
+    }
+
+    // One case of a parameterized test.
+    [Serializable]
+    public class SerializableTestCase
+    {
+        private string _testCaseId;
+        private string _name;
+        private string _status;
+        private long _executionTime;
+        private SerializableTest _parent;
+
+        public string getTestCaseId()
+        {
+            return _testCaseId;
+        }
+
+        public void setTestCaseId(string testCaseId)
+        {
+            _testCaseId = testCaseId;
+        }
+
+        public string getName()
+        {
+            return _name;
+        }
+
+        public void setName(string name)
+        {
+            _name = name;
+        }
+
+        public string getStatus()
+        {
+            return _status;
+        }
+
+        public void setStatus(string status)
+        {
+            _status = status;
+        }
+
+        public long getExecutionTime()
+        {
+            return _executionTime;
+        }
+
+        public void setExecutionTime(long executionTime)
+        {
+            _executionTime = executionTime;
+        }
+
+        public SerializableTest getParent()
+        {
+            return _parent;
+        }
+
+        public void setParent(SerializableTest parent)
+        {
+            _parent = parent;
+        }
+    }
+
+    // A test that did not pass: the test (or case) id, its status and the exception it ended with,
+    // as the converters of the unit-test results make them.
+    [Serializable]
+    public class SerializableExecutionViolation
+    {
+        private string _testCaseId;
+        private string _message;
+        private object _testStatus;
+        private object _executionException;
+
+        public string getTestCaseId()
+        {
+            return _testCaseId;
+        }
+
+        public void setTestCaseId(string testCaseId)
+        {
+            _testCaseId = testCaseId;
+        }
+
+        public string getMessage()
+        {
+            return _message;
+        }
+
+        public void setMessage(string message)
+        {
+            _message = message;
+        }
+
+        public object getTestStatus()
+        {
+            return _testStatus;
+        }
+
+        public void setTestStatus(object testStatus)
+        {
+            _testStatus = testStatus;
+        }
+
+        public object getExecutionException()
+        {
+            return _executionException;
+        }
+
+        public void setExecutionException(object executionException)
+        {
+            _executionException = executionException;
+        }
+    }
+}
