@@ -1,5 +1,11 @@
 using System;
+using System.IO;
+using System.Xml.Linq;
+using com.velvevio.dottest.messages;
+using com.velvevio.dottest.messages.localsettings;
+using com.velvevio.dottest.messages.report;
 using Velvevio.Dottest.CommandLine.Common;
+using Velvevio.Dottest.Common.Progress;
 using Xunit;
 
 namespace Velvevio.Dottest.Tool.App.Tests
@@ -36,6 +42,20 @@ namespace Velvevio.Dottest.Tool.App.Tests
         public void Dispose()
         {
             Process.Dispose();
+        }
+
+        // The engine's report.xml of what the action sends it, written into a new folder.
+        internal XDocument Report(Action action)
+        {
+            string folder = TestFiles.NewFolder();
+            var settings = new LocalSettingsRequestMessage();
+            settings.getCommandLineSettings().add(new StringPair("report.location", folder));
+            var timeout = TimeSpan.FromMinutes(1);
+            Process.SendRequestWaitForResponse<LocalSettingsRequestMessage, LocalSettingsResponseMessage>(settings, timeout, DummyProgress.Instance);
+            Process.SendRequestWaitForResponse<InitializeReportsRequestMessage, InitializeReportsResponseMessage>(new InitializeReportsRequestMessage(), timeout);
+            action();
+            Process.SendRequestWaitForResponse<GenerateReportRequestMessage, GenerateReportResponseMessage>(new GenerateReportRequestMessage(), timeout);
+            return XDocument.Load(Path.Combine(folder, "report.xml"));
         }
     }
 

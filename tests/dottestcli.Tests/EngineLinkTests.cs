@@ -28,10 +28,12 @@ namespace Velvevio.Dottest.Tool.App.Tests
     public class EngineLinkTests
     {
         private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(60);
+        private readonly EngineFixture _engine;
         private readonly DottestJavaProcess _process;
 
         public EngineLinkTests(EngineFixture engine)
         {
+            _engine = engine;
             _process = engine.Process;
         }
 
@@ -174,15 +176,13 @@ namespace Velvevio.Dottest.Tool.App.Tests
         [Fact]
         public void SetupProblemWithInvalidSeverityIsReportedAsError()
         {
-            string reports = TestFiles.NewFolder();
-            LocalSettings(ToolCommandLineInterfaceWrapper.Create(TestCommandLine.Parse("-solution", "a.sln", "-report", reports)));
-            _process.SendRequestWaitForResponse<InitializeReportsRequestMessage, InitializeReportsResponseMessage>(new InitializeReportsRequestMessage(), Timeout);
+            var report = _engine.Report(() =>
+            {
+                new SetupProblemReporter(_process).ReportGenericProblem(GenericProblemMessage.BuildErrorProblemType, "odd severity", 7, new[] { "detail" });
+                new SetupProblemReporter(_process.Server).ReportGenericProblemInfo(GenericProblemMessage.BuildErrorProblemType, "plain info");
+            });
 
-            new SetupProblemReporter(_process).ReportGenericProblem(GenericProblemMessage.BuildErrorProblemType, "odd severity", 7, new[] { "detail" });
-            new SetupProblemReporter(_process.Server).ReportGenericProblemInfo(GenericProblemMessage.BuildErrorProblemType, "plain info");
-            _process.SendRequestWaitForResponse<GenerateReportRequestMessage, GenerateReportResponseMessage>(new GenerateReportRequestMessage(), Timeout);
-
-            var problems = XDocument.Load(Path.Combine(reports, "report.xml")).Descendants("problem").ToList();
+            var problems = report.Descendants("problem").ToList();
             Assert.Equal(new[] { "odd severity:2:detail", "plain info:0:" },
                 problems.Select(p => p.Attribute("message").Value + ":" + p.Attribute("severity").Value + ":" + string.Concat(p.Elements("error").Select(e => e.Value))));
         }

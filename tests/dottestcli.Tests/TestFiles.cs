@@ -18,6 +18,17 @@ namespace Velvevio.Dottest.Tool.App.Tests
             return path;
         }
 
+        // A copy of a test data folder, to work in.
+        public static string CopyData(string folder)
+        {
+            string target = NewFolder();
+            foreach (string file in Directory.GetFiles(Data(folder), "*", SearchOption.AllDirectories))
+            {
+                Place(file, target, file.Substring(Data(folder).Length + 1));
+            }
+            return target;
+        }
+
         public static void Place(string source, string folder, string relativePath)
         {
             string target = Path.Combine(folder, relativePath);

@@ -1,0 +1,7 @@
+namespace Broken
+{
+    public class Bad
+    {
+        public int Value => missing;
+    }
+}

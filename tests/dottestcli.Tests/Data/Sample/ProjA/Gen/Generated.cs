@@ -1,0 +1,7 @@
+namespace ProjA.Gen
+{
+    // TODO: generated code, left out by the scope pattern
+    public static class Generated
+    {
+    }
+}

@@ -1,0 +1,1 @@
+this file is not compiled: the project removes Old/**

@@ -1,0 +1,7 @@
+namespace ProjB
+{
+    public static class Util
+    {
+        public static string Name => "ProjB";
+    }
+}
