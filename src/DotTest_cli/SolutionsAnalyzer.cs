@@ -5,16 +5,13 @@ using com.velvevio.dottest.messages.problems;
 using com.velvevio.dottest.messages.results;
 using com.velvevio.dottest.messages.testimpact;
 using Velvevio.Dottest.CodingStandards.Common.Api.Config;
-using Velvevio.Dottest.CodingStandards.Common.Api.Config.Std;
 using Velvevio.Dottest.CodingStandards.Driver.Common;
 using Velvevio.Dottest.Common;
 using Velvevio.Dottest.Common.Api;
 using Velvevio.Dottest.Common.Api.Console;
 using Velvevio.Dottest.Common.Api.Progress;
 using Velvevio.Dottest.Common.Progress;
-using Velvevio.Dottest.Common.Telemetry;
 using Velvevio.Dottest.Foundation.ReturnCodes;
-using Velvevio.Dottest.IdeIntegration.ServiceContract;
 using Velvevio.Dottest.Logging;
 using Velvevio.Dottest.Services;
 using Velvevio.Dottest.Solutions;
@@ -65,7 +62,7 @@ namespace Velvevio.Dottest.Tool.App.Solutions
         /// <param name="configuration">dotTEST configuration</param>		
         /// <param name="console">analysis console</param>
         internal SolutionsAnalyzer(ToolCommandLineInterface commandLine, DottestJavaProcess javaProcess,
-          IConfiguration configuration, Solutions.Analyzer.Api.TestConfig.Rules.IRulesTestConfig config, ILeveledConsole console, string dottestCliDir, bool isUiControlled)
+          IConfiguration configuration, Velvevio.Dottest.Solutions.Analyzer.Api.TestConfig.Rules.IRulesTestConfig config, ILeveledConsole console, string dottestCliDir, bool isUiControlled)
             : base(commandLine, javaProcess, configuration, config, console, isUiControlled)
         {
             IToolCommandLineInterface commandLineWrapper = ToolCommandLineInterfaceWrapper.Create(commandLine);

@@ -1,12 +1,10 @@
 using System.IO;
 using System.Linq;
 using Velvevio.Dottest.Common.Progress;
-using Velvevio.Dottest.Services;
 using Velvevio.Dottest.Solutions;
 using Velvevio.Dottest.Solutions.Analyzer.Common.Scope;
 using Velvevio.Dottest.Solutions.Impl;
 using Velvevio.Dottest.Tool.App.Solutions;
-using Velvevio.Osgi.Framework;
 using Xunit;
 
 namespace Velvevio.Dottest.Tool.App.Tests
@@ -19,12 +17,7 @@ namespace Velvevio.Dottest.Tool.App.Tests
         public BuildTests(EngineFixture engine)
         {
             _engine = engine;
-            var framework = new FrameworkImpl(new[] { "bundles" });
-            DottestServicesProvider.Framework = framework;
-            framework.Init();
-            framework.Start();
-            // SolutionBuildUtil keeps the builders it first found; each test chooses afresh.
-            typeof(SolutionBuildUtil).GetField("_builders", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            EngineFixture.ResetBuilders();
         }
 
         private System.Xml.Linq.XDocument Build(string solutionPath, params string[] settings)

@@ -37,6 +37,18 @@ namespace Velvevio.Dottest.Tool.App.Tests
         {
             Process = new DottestJavaProcess(TestCommandLine.Parse("-solution", "a.sln"));
             Process.Initialize();
+            var framework = new Velvevio.Osgi.Framework.FrameworkImpl(new[] { "bundles" });
+            Velvevio.Dottest.Services.DottestServicesProvider.Framework = framework;
+            framework.Init();
+            framework.Start();
+        }
+
+        internal GenerateReportResponseMessage LastReport { get; private set; }
+
+        // SolutionBuildUtil keeps the builders it first found; a test that builds chooses afresh.
+        internal static void ResetBuilders()
+        {
+            typeof(Solutions.SolutionBuildUtil).GetField("_builders", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
         }
 
         public void Dispose()
@@ -54,7 +66,7 @@ namespace Velvevio.Dottest.Tool.App.Tests
             Process.SendRequestWaitForResponse<LocalSettingsRequestMessage, LocalSettingsResponseMessage>(settings, timeout, DummyProgress.Instance);
             Process.SendRequestWaitForResponse<InitializeReportsRequestMessage, InitializeReportsResponseMessage>(new InitializeReportsRequestMessage(), timeout);
             action();
-            Process.SendRequestWaitForResponse<GenerateReportRequestMessage, GenerateReportResponseMessage>(new GenerateReportRequestMessage(), timeout);
+            LastReport = Process.SendRequestWaitForResponse<GenerateReportRequestMessage, GenerateReportResponseMessage>(new GenerateReportRequestMessage(), timeout);
             return XDocument.Load(Path.Combine(folder, "report.xml"));
         }
     }

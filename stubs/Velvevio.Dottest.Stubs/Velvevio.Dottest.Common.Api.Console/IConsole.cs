@@ -37,3 +37,13 @@ namespace Velvevio.Dottest.Common.Api.Console
         void Error(string text, MessageSeverity severity);
     }
 }
+
+namespace Velvevio.Dottest.Common.Api.Console
+{
+    // The kind of a message an analyzer posts to the console.
+    public enum MessageType
+    {
+        Message,
+        Problem
+    }
+}

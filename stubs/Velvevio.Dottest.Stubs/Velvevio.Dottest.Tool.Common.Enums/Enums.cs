@@ -1,4 +1,4 @@
-// Stand-in for the maker's tool enumerations: Visual Studio and .NET Framework versions.
+// Stand-in for the maker's tool enumerations: Visual Studio and .NET Framework versions, setup problem types.
 namespace Velvevio.Dottest.Tool.Common.Enums
 {
     public enum VisualStudioVersion
@@ -23,6 +23,23 @@ namespace Velvevio.Dottest.Tool.Common.Enums
         V46,
         V47,
         V48
+    }
+
+    // The setup problems an analyzer's prerequisites may report.
+    public enum ToolSetupProblemType
+    {
+        BUILD_ERROR,
+        CODEREVIEW_ENABLED,
+        EXECUTION_ENABLED,
+        FXCOP_ENALBED,
+        GENERATION_ENABLED,
+        METRICS_ENABLED,
+        OLD_CONFIG,
+        OLD_RULES_ON_64_ASSEMBLY,
+        PROJECT_ALREADY_TESTED,
+        STYLECOP_ENABLED,
+        TESTING_UNIT_INIT,
+        DUPCODE_ENABLED
     }
 
     public static class VisualStudioVersionExtensions

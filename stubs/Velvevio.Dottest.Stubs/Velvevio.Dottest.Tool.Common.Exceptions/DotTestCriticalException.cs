@@ -27,3 +27,16 @@ namespace Velvevio.Dottest.Tool.Common.Exceptions
         }
     }
 }
+
+namespace Velvevio.Dottest.Tool.Common.Exceptions
+{
+    // Test Impact Analysis could not run: dottestcli stops.
+    [System.Serializable]
+    public class DotTestTiaCriticalException : DotTestCriticalException
+    {
+        public DotTestTiaCriticalException(string message)
+            : base(message)
+        {
+        }
+    }
+}

@@ -1,8 +1,9 @@
 // Stand-in for the maker's OSGi framework: once started, it registers the stand-in services
-// (the builders, by their builder ids); until then it holds none.
+// (the builders, by their builder ids, and the coding-standards analyzer); until then it holds none.
 using System.Collections;
 using System.Collections.Generic;
 using Osgi.Framework.Launch;
+using Velvevio.Dottest.Solutions.Analyzer.CodingStandards;
 using Velvevio.Dottest.Solutions.Builder;
 
 namespace Velvevio.Osgi.Framework
@@ -58,11 +59,17 @@ namespace Velvevio.Osgi.Framework
         {
             Register(new DotnetBuilder(), BuilderIdProperty, "dotnet");
             Register(new MSBuildBuilder(), BuilderIdProperty, "msbuild");
+            Register(new CodingStandardsAnalyzer(), null, null);
         }
 
         private void Register(object service, string key, string value)
         {
-            Registrations.Add(new ServiceRegistration(service, new Dictionary<string, object> { { key, value } }));
+            var properties = new Dictionary<string, object>();
+            if (key != null)
+            {
+                properties[key] = value;
+            }
+            Registrations.Add(new ServiceRegistration(service, properties));
             Logger.Log("Registered " + service.GetType().Name + (key == null ? string.Empty : " (" + key + "=" + value + ")"));
         }
 

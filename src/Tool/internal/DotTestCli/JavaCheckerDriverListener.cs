@@ -25,7 +25,6 @@ using Velvevio.Dottest.Symbols.Localizers;
 using Velvevio.Dottest.CodingStandards.Common.Api;
 using Velvevio.Dottest.UnitTests.Api.Model;
 using Velvevio.Dottest.UnitTests.JavaConverters;
-using Velvevio.Dottest.UnitTests.Common;
 using MethodKind = Velvevio.Dottest.Symbols.Localizers.MethodKind;
 using Velvevio.Dottest.Tool.App.SetupProblems;
 

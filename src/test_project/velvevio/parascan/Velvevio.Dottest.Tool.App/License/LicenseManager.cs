@@ -1,8 +1,5 @@
 using System;
 using Velvevio.Dottest.Common.Api.Progress;
-using Velvevio.Dottest.Common.Api.Types;
-using Velvevio.Dottest.Common.Config.Util.Progress;
-using Velvevio.Dottest.Common.Util.IO;
 using Velvevio.Dottest.Logging;
 using Velvevio.Dottest.Solutions;
 using Velvevio.Dottest.Solutions.Analyzer.Api;
@@ -11,24 +8,10 @@ using Velvevio.Dottest.Solutions.Analyzer.FlowAnalysis;
 using Velvevio.Dottest.Tool.Common.Exceptions;
 using Velvevio.Dottest.Tool.App.Exceptions;
 using Velvevio.Dottest.Tool.App.Exceptions.Critical;
-using Velvevio.Dottest.Tool.App.Exceptions.Error;
 using Velvevio.Dottest.Tool.App.Java;
-using Velvevio.Dottest.Tool.App.Util;
 using Velvevio.Dottest.Tool.App.UI;
-using Velvevio.Dottest.Tool.Common.Protocol;
-using Velvevio.Dottest.Tool.Common.Util;
-using Velvevio.Dottest.Tool.App.Exceptions.Warning;
-using ExecutionContext = Velvevio.Dottest.Tool.App.Context.ExecutionContext;
-using Control = Velvevio.Dottest.Net20.Wrappers.ControlWrapper.Control;
-using Velvevio.Dottest.Common.Log.Api;
-using Velvevio.Dottest.Common.Util.TypeConversion;
-using Velvevio.Dottest.Common.Util.Validation;
-using Velvevio.Dottest.Logging.Osgi;
 using Velvevio.Dottest.Services;
-using Velvevio.Dottest.Services.Util;
-using Velvevio.Dottest.Common.Config.Util;
 using com.velvevio.dottest.logging;
-using Velvevio.Dottest.Version.Api;
 
 namespace Velvevio.Dottest.Tool.App.License
 {
@@ -73,6 +56,51 @@ namespace Velvevio.Dottest.Tool.App.License
             _isCliRun = isCliRun;
             _isCqa = isCqa;
             _localSettings = localSettings;
+        }
+
+        /// <summary>
+        /// Asks the java part for the licences of this run; false, with the reason on the console, when it may not run.
+        /// </summary>
+        internal bool CheckForLicense(IProgress progress)
+        {
+            var validator = LicenseValidator.Instance;
+            var console = _uiController.Console;
+            progress.BeginTask(7);
+            try
+            {
+                _mainDottestLicense = validator.DotTestLicenseDetails(_javaProcess, console, progress.Sub(1), _localSettings);
+                _codingStandardsLicense = validator.CodingStandardsLicenseDetails(_javaProcess, console, progress.Sub(1), _localSettings);
+                _flowAnalysisLicense = validator.FlowAnalysisLicenseDetails(_javaProcess, console, progress.Sub(1), _localSettings);
+                IsCoverageLicensed = validator.DotTestCoverageDetails(_javaProcess, console, progress.Sub(1), _localSettings).IsLicensed;
+                IsUnitTestingLicensed = validator.DotTestUnitTestDetails(_javaProcess, console, progress.Sub(1), _localSettings).IsLicensed;
+                IsCommandLineLicensed = !_isCliRun || _isCqa || validator.DotTestAutomationLicenseDetails(_javaProcess, console, progress.Sub(1), _localSettings).IsLicensed;
+                if (!IsCommandLineLicensed)
+                {
+                    _isLimitedRun = IsCommandLineLicensed = validator.DotTestDesktopCommandLineLicenseDetails(_javaProcess, console, progress.Sub(1), _localSettings).IsLicensed;
+                }
+            }
+            finally
+            {
+                progress.Done();
+            }
+
+            if (!IsCommandLineLicensed)
+            {
+                LOG.Error("Command line mode is not licensed.");
+                console.Error(Resources.Messages.COMMAND_LINE_NOT_LICENSED);
+                return false;
+            }
+            if (!IsDottestLicensed || !(IsCodingStandardsLicensed || IsFlowAnalysisLicensed || IsUnitTestingLicensed))
+            {
+                LOG.Error("Essential features are not licensed.");
+                console.Error(Resources.Messages.ESSENTIAL_FEATURES_NOT_LICENSED);
+                return false;
+            }
+            foreach (DottestServiceReference reference in DottestServicesProvider.GetServiceReferences<ICodingStandardsSolutionAnalyzer>(GetType()))
+            {
+                SetPerformanceLimits(DottestServicesProvider.GetService<ICodingStandardsSolutionAnalyzer>(GetType(), reference));
+            }
+            return true;
         }
 
         //CONFIGURE PERFORMANCE SETTINGS

@@ -11,7 +11,6 @@ using Velvevio.Dottest.Logging;
 using Velvevio.Dottest.Net20.Wrappers;
 using Velvevio.Dottest.Tool.App.Resources;
 using Velvevio.Dottest.Tool.Common.IO;
-using Velvevio.Dottest.Tool.Common.Utils;
 using Velvevio.Dottest.Foundation;
 
 namespace Velvevio.Dottest.Tool.App.Coverage
