@@ -8,6 +8,9 @@ using Velvevio.Dottest.CommandLine.Common;
 using Velvevio.Dottest.Common.Progress;
 using Xunit;
 
+// The program keeps process-wide state (console, return code, settings context): one test at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Velvevio.Dottest.Tool.App.Tests
 {
     // Parses a command line as the program does.

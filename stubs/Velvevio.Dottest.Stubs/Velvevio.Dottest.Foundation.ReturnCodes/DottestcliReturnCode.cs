@@ -6,9 +6,12 @@ namespace Velvevio.Dottest.Foundation.ReturnCodes
     public enum DottestcliReturnCodes
     {
         Success = 0,
-        UnhandledException = 1,
-        InvalidCommandLine = 3,
-        DOTTESTCLI_TEST_IMPACT_CRITICAL_ERROR = 2
+        ViolationsFound = 1,
+        InvalidCommandLine = 2,
+        NotLicensed = 3,
+        CriticalError = 4,
+        DOTTESTCLI_TEST_IMPACT_CRITICAL_ERROR = 5,
+        UnhandledException = 6
     }
 
     public sealed class DottestcliReturnCode

@@ -79,3 +79,19 @@ namespace Velvevio.Dottest.Logging
         }
     }
 }
+
+namespace Velvevio.Dottest.Logging
+{
+    // The level below which log entries are dropped.
+    public sealed class VelvevioTestLogLevelFilter
+    {
+        public static VelvevioTestLogLevelFilter Instance { get; } = new VelvevioTestLogLevelFilter();
+
+        public LogLevel Level => Log.Threshold;
+
+        public void ChangeLogLevel(LogLevel level)
+        {
+            Log.Threshold = level;
+        }
+    }
+}

@@ -52,6 +52,16 @@ namespace Velvevio.Dottest.Solutions.Builder.Api
         string BuilderVersion { get; }
     }
 
+    public interface IWebSiteBuilder
+    {
+        string Name { get; }
+
+        // Null when the builder can build the web site, else what it rejects.
+        string ArePrerequisitesSatisfied(string webSiteDirectory, IConfiguration configuration, IConsole console, ICancel cancel);
+
+        IBuildResult Build(string webSiteDirectory, string configuration, string platform, IConfiguration settings, IConsole console, IProgress progress);
+    }
+
     public interface ISolutionBuilder
     {
         string Name { get; }

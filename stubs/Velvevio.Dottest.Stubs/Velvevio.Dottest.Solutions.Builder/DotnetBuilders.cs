@@ -1,5 +1,6 @@
 // Stand-in for the maker's solution builders: "dotnet Builder" runs `dotnet build`, "MSBuild Builder"
-// runs `dotnet msbuild -restore`; each reports the real exit code, and the errors of its output.
+// runs `dotnet msbuild -restore`, and a web site builder; each reports the real exit code, and the errors
+// of its output.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -69,7 +70,7 @@ namespace Velvevio.Dottest.Solutions.Builder
         }
 
         // Output goes to the file named by dottest.build.output_full_path; lines with ": error " are the errors.
-        private IBuildResult Build(string target, string configuration, string platform, IConfiguration settings, IConsole console)
+        internal IBuildResult Build(string target, string configuration, string platform, IConfiguration settings, IConsole console)
         {
             console.WriteLine("Building " + target + " (" + configuration + "|" + platform + ") with " + Name);
             var run = Run(Arguments("\"" + target + "\"", configuration, platform), settings.GetString("dottest.build.output_full_path"));
@@ -100,24 +101,24 @@ namespace Velvevio.Dottest.Solutions.Builder
         {
             return string.IsNullOrEmpty(value) ? string.Empty : " \"" + option + value + "\"";
         }
+    }
 
-        private sealed class BuildResult : IBuildResult
+    internal sealed class BuildResult : IBuildResult
+    {
+        internal BuildResult(bool finishedProperly, string message, string[] errors, string builderName, string builderVersion)
         {
-            internal BuildResult(bool finishedProperly, string message, string[] errors, string builderName, string builderVersion)
-            {
-                BuildFinishedProperly = finishedProperly;
-                Message = message;
-                Errors = errors;
-                BuilderName = builderName;
-                BuilderVersion = builderVersion;
-            }
-
-            public bool BuildFinishedProperly { get; }
-            public string Message { get; }
-            public string[] Errors { get; }
-            public string BuilderName { get; }
-            public string BuilderVersion { get; }
+            BuildFinishedProperly = finishedProperly;
+            Message = message;
+            Errors = errors;
+            BuilderName = builderName;
+            BuilderVersion = builderVersion;
         }
+
+        public bool BuildFinishedProperly { get; }
+        public string Message { get; }
+        public string[] Errors { get; }
+        public string BuilderName { get; }
+        public string BuilderVersion { get; }
     }
 
     internal sealed class DotnetBuilder : DotnetCommandBuilder
@@ -142,6 +143,27 @@ namespace Velvevio.Dottest.Solutions.Builder
         protected override string Arguments(string target, string configuration, string platform)
         {
             return "msbuild " + target + " -nologo -restore" + Quote("-p:Configuration=", configuration) + Quote("-p:Platform=", platform);
+        }
+    }
+
+    // Web sites: one with a project file is built with `dotnet build`; one without has nothing to compile.
+    internal sealed class WebSiteBuilder : IWebSiteBuilder
+    {
+        private readonly DotnetBuilder _builder = new DotnetBuilder();
+
+        public string Name => "Web Site Builder";
+
+        public string ArePrerequisitesSatisfied(string webSiteDirectory, IConfiguration configuration, IConsole console, ICancel cancel)
+        {
+            return Directory.Exists(webSiteDirectory) ? null : webSiteDirectory;
+        }
+
+        public IBuildResult Build(string webSiteDirectory, string configuration, string platform, IConfiguration settings, IConsole console, IProgress progress)
+        {
+            string project = Directory.GetFiles(webSiteDirectory, "*.*proj").FirstOrDefault();
+            return project == null
+                ? new BuildResult(true, "Web site " + webSiteDirectory + " has no project file: nothing to build.", null, Name, string.Empty)
+                : _builder.Build(project, configuration, platform, settings, console);
         }
     }
 }

@@ -42,7 +42,7 @@ namespace Velvevio.Dottest.Solutions.Impl
         public string Name { get; }
         public string Location { get; }
         public string RelativePath { get; }
-        public string ProjectDirectory => Path.GetDirectoryName(Location);
+        public string ProjectDirectory => this is WebSite ? Location : Path.GetDirectoryName(Location);
         public override string FullResourcePath => _solution.FullResourcePath.Length == 0 ? Name : _solution.FullResourcePath + "/" + Name;
         public ISolutionDefinition ContainingSolution => _solution;
         public IProjectInfo ProjectInfo => this;
@@ -145,7 +145,7 @@ namespace Velvevio.Dottest.Solutions.Impl
             return _properties.TryGetValue(name, out string value) ? value : null;
         }
 
-        protected virtual void Load()
+        protected void Load()
         {
             if (_loaded)
             {
@@ -154,16 +154,22 @@ namespace Velvevio.Dottest.Solutions.Impl
             _loaded = true;
             try
             {
-                if (File.Exists(Location))
-                {
-                    Read(XDocument.Load(Location).Root);
-                    _valid = true;
-                }
+                _valid = Read();
             }
             catch (Exception e) when (e is IOException || e is XmlException || e is UnauthorizedAccessException)
             {
                 LOG.Error("Cannot read project " + Location, e);
             }
+        }
+
+        protected virtual bool Read()
+        {
+            if (!File.Exists(Location))
+            {
+                return false;
+            }
+            Read(XDocument.Load(Location).Root);
+            return true;
         }
 
         private void Read(XElement root)
@@ -210,7 +216,7 @@ namespace Velvevio.Dottest.Solutions.Impl
             ReadFiles(root);
         }
 
-        private void AddConfiguration(string configuration, string platform)
+        protected void AddConfiguration(string configuration, string platform)
         {
             if (!_configurations.TryGetValue(configuration, out var platforms))
             {
@@ -280,7 +286,12 @@ namespace Velvevio.Dottest.Solutions.Impl
             }
         }
 
-        private IEnumerable<string> Relative(IEnumerable<string> paths)
+        protected void AddFiles(IEnumerable<string> relativePaths)
+        {
+            _files.AddRange(relativePaths.OrderBy(p => p, StringComparer.Ordinal).Select(p => new SourceFile(this, p, null, false)));
+        }
+
+        protected IEnumerable<string> Relative(IEnumerable<string> paths)
         {
             return paths.Select(path => Normalize(path.Substring(ProjectDirectory.Length).TrimStart('/', '\\')));
         }
@@ -288,6 +299,29 @@ namespace Velvevio.Dottest.Solutions.Impl
         private static IEnumerable<XElement> Elements(XElement parent, string name)
         {
             return parent.Elements().Where(e => e.Name.LocalName == name);
+        }
+    }
+
+    // A web site: a folder whose files, less bin/ and obj/, are its sources.
+    internal sealed class WebSite : Project, IWebSiteProjectInfo
+    {
+        internal WebSite(Solution solution, string directory)
+            : base(solution, directory.TrimEnd('/', '\\'), null, null, Path.GetFileName(directory.TrimEnd('/', '\\')))
+        {
+        }
+
+        public override ProjectType Type => ProjectType.Web;
+
+        protected override bool Read()
+        {
+            if (!Directory.Exists(Location))
+            {
+                return false;
+            }
+            AddConfiguration("Debug", "AnyCPU");
+            AddFiles(Relative(Directory.GetFiles(Location, "*", SearchOption.AllDirectories))
+                .Where(p => !p.StartsWith("bin/", StringComparison.OrdinalIgnoreCase) && !p.StartsWith("obj/", StringComparison.OrdinalIgnoreCase)));
+            return true;
         }
     }
 

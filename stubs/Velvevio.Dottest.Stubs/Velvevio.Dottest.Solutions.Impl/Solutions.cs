@@ -24,7 +24,7 @@ namespace Velvevio.Dottest.Solutions.Impl
             return new SolutionsContainer(solutionPaths.Select(path => (IArtifact)new Solution(path, null)).ToList());
         }
 
-        // One fake solution, without a .sln file, holding the given projects.
+        // One fake solution, without a .sln file, holding the given projects (a folder is a web site).
         public static ISolutionsContainer CreateFakeContainer(IEnumerable<string> projectPaths)
         {
             return new SolutionsContainer(new List<IArtifact> { new Solution(null, projectPaths.ToList()) });
@@ -127,7 +127,7 @@ namespace Velvevio.Dottest.Solutions.Impl
 
         private bool LoadProjects()
         {
-            _projects.AddRange(_projectPaths.Select(path => new Project(this, Path.GetFullPath(path), null, null, Path.GetFileName(path))));
+            _projects.AddRange(_projectPaths.Select(path => Create(Path.GetFullPath(path), null, null, Path.GetFileName(path))));
             return true;
         }
 
@@ -145,7 +145,7 @@ namespace Velvevio.Dottest.Solutions.Impl
                 if (project.Success && !string.Equals(project.Groups["type"].Value, SolutionFolderType, StringComparison.OrdinalIgnoreCase))
                 {
                     string relative = project.Groups["path"].Value;
-                    _projects.Add(new Project(this, Path.GetFullPath(Path.Combine(SolutionDirectory, Normalize(relative))), project.Groups["name"].Value,
+                    _projects.Add(Create(Path.GetFullPath(Path.Combine(SolutionDirectory, Normalize(relative))), project.Groups["name"].Value,
                         Guid.TryParse(project.Groups["guid"].Value, out Guid guid) ? guid : (Guid?)null, relative));
                 }
                 else if (line.StartsWith("GlobalSection("))
@@ -179,6 +179,12 @@ namespace Velvevio.Dottest.Solutions.Impl
                 }
             }
             return true;
+        }
+
+        // A folder is a web site; anything else a project file.
+        private Project Create(string location, string name, Guid? guid, string relativePath)
+        {
+            return Directory.Exists(location) ? new WebSite(this, location) : new Project(this, location, name, guid, relativePath);
         }
 
         private static VisualStudioVersion VersionOf(string number)

@@ -1,5 +1,6 @@
 // Stand-in for the maker's OSGi framework: once started, it registers the stand-in services
-// (the builders, by their builder ids, and the coding-standards analyzer); until then it holds none.
+// (the builders, by their builder ids, the web site builder and the coding-standards analyzer); until
+// then it holds none.
 using System.Collections;
 using System.Collections.Generic;
 using Osgi.Framework.Launch;
@@ -59,6 +60,7 @@ namespace Velvevio.Osgi.Framework
         {
             Register(new DotnetBuilder(), BuilderIdProperty, "dotnet");
             Register(new MSBuildBuilder(), BuilderIdProperty, "msbuild");
+            Register(new WebSiteBuilder(), null, null);
             Register(new CodingStandardsAnalyzer(), null, null);
         }
 

@@ -4,49 +4,32 @@ using com.velvevio.dottest.messages.configuration;
 using com.velvevio.dottest.messages.console;
 using com.velvevio.dottest.messages.license;
 using com.velvevio.dottest.messages.localsettings;
-using com.velvevio.dottest.messages.openoffice;
 using com.velvevio.dottest.messages.problems;
 using com.velvevio.dottest.messages.progress;
 using com.velvevio.dottest.messages.report;
 using com.velvevio.dottest.messages.rules;
 using com.velvevio.dottest.messages.scope;
-using com.velvevio.xtest.common.api.exceptions;
-using com.velvevio.xtest.common.io;
 using com.velvevio.xtest.common.math;
-using Velvevio.Common;
 using Velvevio.Dottest.Common;
 using Velvevio.Dottest.Common.Api;
 using Velvevio.Dottest.Common.Api.Console;
-using Velvevio.Dottest.Common.Api.Exceptions;
-using Velvevio.Dottest.Common.Api.Primitives.IO;
 using Velvevio.Dottest.Common.Api.Progress;
 using Velvevio.Dottest.Common.Collections;
 using Velvevio.Dottest.Common.Primitives.Directories;
 using Velvevio.Dottest.CommandLine.Attributes;
 using Velvevio.Dottest.CommandLine.Common;
 using Velvevio.Dottest.Foundation;
-using Velvevio.Dottest.Foundation.Logging;
 using Velvevio.Dottest.Foundation.ReturnCodes;
 using Velvevio.Dottest.Java.Common.Collections;
 using Velvevio.Dottest.Logging;
 using Velvevio.Dottest.MSBuildLocatorUtils;
 using Velvevio.Dottest.Net20.Wrappers;
-using Velvevio.Dottest.Parser.API;
 using Velvevio.Dottest.Rules.Manifest.API;
 using Velvevio.Dottest.Services;
-using Velvevio.Dottest.Services.Osgi;
 using Velvevio.Dottest.Solutions;
-using Velvevio.Dottest.Solutions.Analyzer.Api.Exceptions;
-using Velvevio.Dottest.Solutions.Analyzer.Api.Executors;
-using Velvevio.Dottest.Solutions.Analyzer.Api.Profiles;
-using Velvevio.Dottest.Solutions.Analyzer.Api.Profiles.Providers.Coverage;
 using Velvevio.Dottest.Solutions.Analyzer.Api.TestConfig.Rules;
-using Velvevio.Dottest.Solutions.Analyzer.API;
 using Velvevio.Dottest.Solutions.Analyzer.CodingStandards.Rules;
 using Velvevio.Dottest.Solutions.Analyzer.Common;
-using Velvevio.Dottest.Solutions.Analyzer.Common.Profiles;
-using Velvevio.Dottest.Solutions.Analyzer.Common.TestConfig.Internal;
-using Velvevio.Dottest.Solutions.Analyzer.UnitTesting.Cli;
 using Velvevio.Dottest.Solutions.Analyzer.VSTest;
 using Velvevio.Dottest.Solutions.Builder.Api;
 using Velvevio.Dottest.Solutions.Impl;
@@ -54,7 +37,6 @@ using Velvevio.Dottest.Tool.App.CommandLine;
 using Velvevio.Dottest.Tool.App.Coverage;
 using Velvevio.Dottest.Tool.App.Exceptions.Critical;
 using Velvevio.Dottest.Tool.App.License;
-using Velvevio.Dottest.Tool.App.Localsettings;
 using Velvevio.Dottest.Tool.App.Java;
 using Velvevio.Dottest.Tool.App.Logging;
 using Velvevio.Dottest.Tool.App.Resources;
@@ -66,15 +48,12 @@ using Velvevio.Dottest.Tool.App.TestConfig.Rules;
 using Velvevio.Dottest.Tool.App.Telemetry;
 using Velvevio.Dottest.Tool.App.UI;
 using Velvevio.Dottest.Tool.Common;
-using Velvevio.Dottest.Tool.Common.CoverageScope;
 using Velvevio.Dottest.Tool.Common.Diagnostics.Timers;
 using Velvevio.Dottest.Tool.Common.IO;
-using Velvevio.Dottest.Tool.Common.Logging;
 using Velvevio.Dottest.Tool.Common.Profiling;
 using Velvevio.Dottest.Tool.Common.RuleProviders;
 using Velvevio.Dottest.Tool.Common.SetupProblems;
 using Velvevio.Dottest.Tool.Common.Telemetry;
-using Velvevio.Dottest.Tool.Common.Version;
 using Velvevio.Osgi.Framework;
 using System;
 using System.Collections;
@@ -547,7 +526,7 @@ namespace Velvevio.Dottest.Tool.App
       string str = string.Join(", ", forProviderId.ToArray<string>());
       if (string.IsNullOrEmpty(str))
         return;
-      problemReporter.ReportGenericProblemWarn("LPT", string.Format(Messages.NO_LICENSE_FOR_FEATURE_WITH_RULES, (object) feature), str);
+      problemReporter.ReportGenericProblemWarn("LPT", string.Format(Messages.NO_LICENSE_FOR_FEATURE_WITH_RULES, (object) feature), new[] { str });
     }
 
     private Set<string> GetRulesByProviderId(
@@ -584,7 +563,7 @@ namespace Velvevio.Dottest.Tool.App
       if (mappings.isCompletedSuccessfully())
       {
         if (mappings.isMappingActive())
-          testConfig = (IRulesTestConfig) new MappedToolRulesTestConfig((IRulesTestConfig) toolRulesTestConfig, this.ToDictionary(mappings.getClonedRules()), this.ToDictionary(mappings.getMappedRules()));
+          testConfig = (IRulesTestConfig) new MappedToolRulesTestConfig(toolRulesTestConfig, this.ToDictionary(mappings.getClonedRules()), this.ToDictionary(mappings.getMappedRules()));
       }
       else
         DottestToolApp._log.Error("Cannot get mapped rules from java process! See java.osgi.log for more details.");
@@ -1152,12 +1131,12 @@ namespace Velvevio.Dottest.Tool.App
       }
       IDictionary<string, string> dictionary1 = this.ToDictionary(mappings.getClonedRules());
       IDictionary<string, string> dictionary2 = this.ToDictionary(mappings.getMappedRules());
-      CqaTestConfigurationCheckerUtil configurationCheckerUtil = new CqaTestConfigurationCheckerUtil((ISet<string>) new HashSet<string>((IEnumerable<string>) this.ToList(mappings.getRuleIds())), dictionary1, dictionary2, DottestToolApp.GetDottestCliDir());
+      CqaTestConfigurationCheckerUtil configurationCheckerUtil = new CqaTestConfigurationCheckerUtil(new HashSet<string>((IEnumerable<string>) this.ToList(mappings.getRuleIds())), dictionary1, dictionary2, DottestToolApp.GetDottestCliDir());
       foreach (TestConfigurationMessagePart testConfigMessagePart in list)
       {
         java.util.Properties properties = testConfigMessagePart.getProperties();
         Configuration config = new Configuration(testConfigMessagePart.getProperties());
-        foreach (string keyIfCurrentlyUsed in configurationCheckerUtil.GetEnabledUnsupportedPropertyKeys((IConfiguration) config))
+        foreach (string keyIfCurrentlyUsed in configurationCheckerUtil.GetEnabledUnsupportedPropertyKeys(config))
         {
           DottestToolApp._log.Info(string.Format("Following enabled property is not supported in CQA mode, will not be used: {0}={1}", (object) keyIfCurrentlyUsed, (object) config.GetString(keyIfCurrentlyUsed)));
           properties.remove((object) keyIfCurrentlyUsed);
@@ -1563,7 +1542,7 @@ namespace Velvevio.Dottest.Tool.App
           StringBuilder builder = new StringBuilder();
           CollectionUtil.ForEach((ICollection<IWebSiteBuilder>) ((IEnumerable<IWebSiteBuilder>) array).ToArray<IWebSiteBuilder>(), (CollectionUtil.ForEachDelegate<IWebSiteBuilder>) (webBuilder => builder.Append(webBuilder.Name)), (CollectionUtil.BetweenEachDelegate) (() => builder.Append(", ")));
           string message1 = string.Format(Messages.BUILDERS_NOT_SUPPORT_WEBSITE, (object) builder);
-          problemReporter.ReportGenericProblemError(GenericProblemMessage.BuildErrorProblemType, message1, str2);
+          problemReporter.ReportGenericProblemError(GenericProblemMessage.BuildErrorProblemType, message1, new[] { str2 });
         }
       }
     }
@@ -1657,7 +1636,8 @@ namespace Velvevio.Dottest.Tool.App
             });
           this._host.Open();
           DottestToolApp.DottestCqaApp.LOG.Info("CQA host open at address: " + (object) baseAddress);
-          this._parentProcess.WaitForExit();
+          while (!this._parentProcess.HasExited)
+            System.Threading.Thread.Sleep(1000);
         }
         catch (CommunicationException ex)
         {
