@@ -84,7 +84,13 @@ namespace Velvevio.Dottest.Engine
             });
             On<GenerateReportRequestMessage>(m => _client.sendMessage(_report.Write(ReportDirectory())));
             On<GenericProblemMessage>(_report.AddProblem);
-            On<AddPropertyMessage>(m => _settings.setProperty(m.getKey(), m.getValue()));
+            On<AddPropertyMessage>(m =>
+            {
+                if (m.isOverride() || _settings.getProperty(m.getKey()) == null)
+                {
+                    _settings.setProperty(m.getKey(), m.getValue());
+                }
+            });
             foreach (var kept in new[] { typeof(LocalSettingsValidatorMessage), typeof(AnalysisStartedMessage), typeof(AnalysisStopedMessage),
                          typeof(UniversalWindowsAppProjectMessage), typeof(AnalyzerStatisticsMessage), typeof(ReportTelemetryEventMessage),
                          typeof(RunPostBuildAnalyzersRequestMessage) })

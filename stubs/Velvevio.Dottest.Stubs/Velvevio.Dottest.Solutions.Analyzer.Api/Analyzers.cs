@@ -60,25 +60,13 @@ namespace Velvevio.Dottest.Solutions.Analyzer.Api
         public int MaxParallelJobsLimit { get; set; }
     }
 
-    // The rules an analyzer turned off because a project in scope does not support them.
+    // The rules an analyzer turned off because a project in scope does not support them: the
+    // stand-in analyzer's one rule supports every project.
     public sealed class ProblemsCollector
     {
-        private readonly List<string> _incompatibleRules = new List<string>();
-
-        internal void AddIncompatibleRule(string ruleId)
-        {
-            lock (_incompatibleRules)
-            {
-                _incompatibleRules.Add(ruleId);
-            }
-        }
-
         public IEnumerable<string> GetIncompatibleRulesCopy()
         {
-            lock (_incompatibleRules)
-            {
-                return _incompatibleRules.ToArray();
-            }
+            return new string[0];
         }
     }
 }

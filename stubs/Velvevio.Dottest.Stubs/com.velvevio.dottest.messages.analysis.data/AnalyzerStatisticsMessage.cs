@@ -15,15 +15,5 @@ namespace com.velvevio.dottest.messages.analysis.data
             _analysisType = analysisType;
             _milliseconds = milliseconds;
         }
-
-        public int getAnalysisType()
-        {
-            return _analysisType;
-        }
-
-        public long getMilliseconds()
-        {
-            return _milliseconds;
-        }
     }
 }

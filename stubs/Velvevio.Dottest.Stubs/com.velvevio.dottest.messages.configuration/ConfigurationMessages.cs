@@ -50,19 +50,9 @@ namespace com.velvevio.dottest.messages.configuration
             return _dtpTeamProviderMisconfigured;
         }
 
-        public void setDtpTeamProviderMisconfigured(bool dtpTeamProviderMisconfigured)
-        {
-            _dtpTeamProviderMisconfigured = dtpTeamProviderMisconfigured;
-        }
-
         public string getDtpTeamProviderMisconfiguredMessage()
         {
             return _dtpTeamProviderMisconfiguredMessage;
-        }
-
-        public void setDtpTeamProviderMisconfiguredMessage(string dtpTeamProviderMisconfiguredMessage)
-        {
-            _dtpTeamProviderMisconfiguredMessage = dtpTeamProviderMisconfiguredMessage;
         }
 
         // Rule id to the id of the rules provider it comes from.
@@ -71,29 +61,14 @@ namespace com.velvevio.dottest.messages.configuration
             return _ruleIdToProviderMapping;
         }
 
-        public void setRuleIdToProviderMapping(java.util.Map ruleIdToProviderMapping)
-        {
-            _ruleIdToProviderMapping = ruleIdToProviderMapping;
-        }
-
         public java.util.List getAllAvailableConfigurations()
         {
             return _allAvailableConfigurations;
         }
 
-        public void setAllAvailableConfigurations(java.util.List allAvailableConfigurations)
-        {
-            _allAvailableConfigurations = allAvailableConfigurations;
-        }
-
         public java.util.List getConfigurations()
         {
             return _configurations;
-        }
-
-        public void setConfigurations(java.util.List configurations)
-        {
-            _configurations = configurations;
         }
     }
 

@@ -12,19 +12,9 @@ namespace com.velvevio.dottest.messages.coverage
         private bool _isMergeCoverageMode;
         private string[] _coverageFiles;
 
-        public bool getIsCollectStaticCoverageMode()
-        {
-            return _isCollectStaticCoverageMode;
-        }
-
         public void setIsCollectStaticCoverageMode(bool isCollectStaticCoverageMode)
         {
             _isCollectStaticCoverageMode = isCollectStaticCoverageMode;
-        }
-
-        public bool getIsMergeCoverageMode()
-        {
-            return _isMergeCoverageMode;
         }
 
         public void setIsMergeCoverageMode(bool isMergeCoverageMode)

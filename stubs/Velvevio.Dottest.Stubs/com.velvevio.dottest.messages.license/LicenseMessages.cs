@@ -32,11 +32,6 @@ namespace com.velvevio.dottest.messages.license
         {
             return _maxParallelJobsLimit;
         }
-
-        public void setMaxParallelJobsLimit(int maxParallelJobsLimit)
-        {
-            _maxParallelJobsLimit = maxParallelJobsLimit;
-        }
     }
 
     [Serializable]
@@ -187,11 +182,6 @@ namespace com.velvevio.dottest.messages.license
     {
         private string _installDir;
 
-        public string getInstallDir()
-        {
-            return _installDir;
-        }
-
         public void setInstallDir(string installDir)
         {
             _installDir = installDir;
@@ -206,11 +196,6 @@ namespace com.velvevio.dottest.messages.license
         public bool getIsEulaAccepted()
         {
             return _isEulaAccepted;
-        }
-
-        public void setIsEulaAccepted(bool isEulaAccepted)
-        {
-            _isEulaAccepted = isEulaAccepted;
         }
     }
 

@@ -120,19 +120,9 @@ namespace com.velvevio.dottest.messages.localsettings
             return _settings;
         }
 
-        public void setSettings(java.util.List settings)
-        {
-            _settings = settings;
-        }
-
         public java.util.List getValues()
         {
             return _values;
-        }
-
-        public void setValues(java.util.List values)
-        {
-            _values = values;
         }
     }
 

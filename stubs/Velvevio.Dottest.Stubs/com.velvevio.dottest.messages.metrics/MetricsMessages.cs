@@ -10,11 +10,6 @@ namespace com.velvevio.dottest.messages.metrics
     {
         private string _metricsResultsPath;
 
-        public string getMetricsResultsPath()
-        {
-            return _metricsResultsPath;
-        }
-
         public void setMetricsResultsPath(string metricsResultsPath)
         {
             _metricsResultsPath = metricsResultsPath;
@@ -25,11 +20,6 @@ namespace com.velvevio.dottest.messages.metrics
     public class ProcessRoslynRulesResultsMessage : AbstractMessage
     {
         private string _roslynRulesResultsPath;
-
-        public string getRoslynRulesResultsPath()
-        {
-            return _roslynRulesResultsPath;
-        }
 
         public void setRoslynRulesResultsPath(string roslynRulesResultsPath)
         {

@@ -9,11 +9,6 @@ namespace com.velvevio.dottest.messages.mlearning
     {
         private string _resultsPath;
 
-        public string getResultsPath()
-        {
-            return _resultsPath;
-        }
-
         public void setResultsPath(string resultsPath)
         {
             _resultsPath = resultsPath;

@@ -70,11 +70,6 @@ namespace com.velvevio.dottest.messages.problems
     {
         private string _project;
 
-        public string getProject()
-        {
-            return _project;
-        }
-
         public void setProject(string project)
         {
             _project = project;

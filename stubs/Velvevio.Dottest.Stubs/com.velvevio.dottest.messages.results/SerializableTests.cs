@@ -4,9 +4,9 @@ using System;
 
 namespace com.velvevio.dottest.messages.results
 {
-    // A test class (fixture): its location, project and tests; relations are tags such as "pr" to ids.
+    // What a suite and a test have alike: an id, a name, where it is, and relations such as "pr" to ids.
     [Serializable]
-    public class SerializableTestSuite
+    public abstract class SerializableTestElement
     {
         private string _id;
         private string _name;
@@ -16,12 +16,6 @@ namespace com.velvevio.dottest.messages.results
         private int _endingLine;
         private int _endingLineOffset;
         private java.util.Hashtable _relations;
-        private string _projectName;
-        private string _projectId;
-        private string _projectPath;
-        private string _projectRelativePath;
-        private string _projectDir;
-        private SerializableTest[] _children;
 
         public string getId()
         {
@@ -102,6 +96,18 @@ namespace com.velvevio.dottest.messages.results
         {
             _relations = relations;
         }
+    }
+
+    // A test class (fixture): its location, project and tests; relations are tags such as "pr" to ids.
+    [Serializable]
+    public class SerializableTestSuite : SerializableTestElement
+    {
+        private string _projectName;
+        private string _projectId;
+        private string _projectPath;
+        private string _projectRelativePath;
+        private string _projectDir;
+        private SerializableTest[] _children;
 
         public string getProjectName()
         {
@@ -166,100 +172,12 @@ namespace com.velvevio.dottest.messages.results
 
     // A test of a suite; a parameterized test holds its cases as children. Status is the name of the test's status.
     [Serializable]
-    public class SerializableTest
+    public class SerializableTest : SerializableTestElement
     {
-        private string _id;
-        private string _name;
-        private string _file;
-        private int _startingLine;
-        private int _startingLineOffset;
-        private int _endingLine;
-        private int _endingLineOffset;
-        private java.util.Hashtable _relations;
         private string _status;
         private long _executionTime;
         private SerializableTestSuite _parent;
         private SerializableTestCase[] _children;
-
-        public string getId()
-        {
-            return _id;
-        }
-
-        public void setId(string id)
-        {
-            _id = id;
-        }
-
-        public string getName()
-        {
-            return _name;
-        }
-
-        public void setName(string name)
-        {
-            _name = name;
-        }
-
-        public string getFile()
-        {
-            return _file;
-        }
-
-        public void setFile(string file)
-        {
-            _file = file;
-        }
-
-        public int getStartingLine()
-        {
-            return _startingLine;
-        }
-
-        public void setStartingLine(int startingLine)
-        {
-            _startingLine = startingLine;
-        }
-
-        public int getStartingLineOffset()
-        {
-            return _startingLineOffset;
-        }
-
-        public void setStartingLineOffset(int startingLineOffset)
-        {
-            _startingLineOffset = startingLineOffset;
-        }
-
-        public int getEndingLine()
-        {
-            return _endingLine;
-        }
-
-        public void setEndingLine(int endingLine)
-        {
-            _endingLine = endingLine;
-        }
-
-        public int getEndingLineOffset()
-        {
-            return _endingLineOffset;
-        }
-
-        public void setEndingLineOffset(int endingLineOffset)
-        {
-            _endingLineOffset = endingLineOffset;
-        }
-
-        public java.util.Hashtable getRelations()
-        {
-            return _relations;
-        }
-
-        public void setRelations(java.util.Hashtable relations)
-        {
-            _relations = relations;
-        }
 
         public string getStatus()
         {
@@ -393,19 +311,9 @@ namespace com.velvevio.dottest.messages.results
             _message = message;
         }
 
-        public object getTestStatus()
-        {
-            return _testStatus;
-        }
-
         public void setTestStatus(object testStatus)
         {
             _testStatus = testStatus;
-        }
-
-        public object getExecutionException()
-        {
-            return _executionException;
         }
 
         public void setExecutionException(object executionException)

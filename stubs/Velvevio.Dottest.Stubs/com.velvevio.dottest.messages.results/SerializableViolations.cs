@@ -32,11 +32,6 @@ namespace com.velvevio.dottest.messages.results
             _ruleId = ruleId;
         }
 
-        public string getNamespace()
-        {
-            return _namespace;
-        }
-
         public void setNamespace(string @namespace)
         {
             _namespace = @namespace;
@@ -188,19 +183,9 @@ namespace com.velvevio.dottest.messages.results
         private SerializableMap _trackedVariablesMessages;
         private string _flowPathDescription;
 
-        public string getViolationId()
-        {
-            return _violationId;
-        }
-
         public void setViolationId(string violationId)
         {
             _violationId = violationId;
-        }
-
-        public string getAnalyzerId()
-        {
-            return _analyzerId;
         }
 
         public void setAnalyzerId(string analyzerId)
@@ -218,19 +203,9 @@ namespace com.velvevio.dottest.messages.results
             _attributes = attributes;
         }
 
-        public SerializableViolationLocation getCauseLocation()
-        {
-            return _causeLocation;
-        }
-
         public void setCauseLocation(SerializableViolationLocation causeLocation)
         {
             _causeLocation = causeLocation;
-        }
-
-        public string getCauseMessage()
-        {
-            return _causeMessage;
         }
 
         public void setCauseMessage(string causeMessage)
@@ -238,29 +213,14 @@ namespace com.velvevio.dottest.messages.results
             _causeMessage = causeMessage;
         }
 
-        public FlowAnalysisSerializableElementDescriptor[] getElementDescriptors()
-        {
-            return _elementDescriptors;
-        }
-
         public void setElementDescriptors(FlowAnalysisSerializableElementDescriptor[] elementDescriptors)
         {
             _elementDescriptors = elementDescriptors;
         }
 
-        public string getLanguageId()
-        {
-            return _languageId;
-        }
-
         public void setLanguageId(string languageId)
         {
             _languageId = languageId;
-        }
-
-        public string getPointMessage()
-        {
-            return _pointMessage;
         }
 
         public void setPointMessage(string pointMessage)
@@ -278,19 +238,9 @@ namespace com.velvevio.dottest.messages.results
             _resultLocation = resultLocation;
         }
 
-        public string getRuleHiddenMessage()
-        {
-            return _ruleHiddenMessage;
-        }
-
         public void setRuleHiddenMessage(string ruleHiddenMessage)
         {
             _ruleHiddenMessage = ruleHiddenMessage;
-        }
-
-        public string getRuleImportantPointMessage()
-        {
-            return _ruleImportantPointMessage;
         }
 
         public void setRuleImportantPointMessage(string ruleImportantPointMessage)
@@ -298,19 +248,9 @@ namespace com.velvevio.dottest.messages.results
             _ruleImportantPointMessage = ruleImportantPointMessage;
         }
 
-        public SerializableMap getTrackedVariablesMessages()
-        {
-            return _trackedVariablesMessages;
-        }
-
         public void setTrackedVariablesMessages(SerializableMap trackedVariablesMessages)
         {
             _trackedVariablesMessages = trackedVariablesMessages;
-        }
-
-        public string getFlowPathDescription()
-        {
-            return _flowPathDescription;
         }
 
         public void setFlowPathDescription(string flowPathDescription)
@@ -355,29 +295,14 @@ namespace com.velvevio.dottest.messages.results
             _children = children;
         }
 
-        public SerializablePathElementAnnotation[] getAnnotations()
-        {
-            return _annotations;
-        }
-
         public void setAnnotations(SerializablePathElementAnnotation[] annotations)
         {
             _annotations = annotations;
         }
 
-        public string getDescription()
-        {
-            return _description;
-        }
-
         public void setDescription(string description)
         {
             _description = description;
-        }
-
-        public bool getImportant()
-        {
-            return _important;
         }
 
         public void setImportant(bool important)
@@ -415,29 +340,14 @@ namespace com.velvevio.dottest.messages.results
             _properties = properties;
         }
 
-        public string getThrowingMethod()
-        {
-            return _throwingMethod;
-        }
-
         public void setThrowingMethod(string throwingMethod)
         {
             _throwingMethod = throwingMethod;
         }
 
-        public string getThrownTypes()
-        {
-            return _thrownTypes;
-        }
-
         public void setThrownTypes(string thrownTypes)
         {
             _thrownTypes = thrownTypes;
-        }
-
-        public string getType()
-        {
-            return _type;
         }
 
         public void setType(string type)

@@ -35,19 +35,9 @@ namespace com.velvevio.dottest.messages.rules
             return _mappingActive;
         }
 
-        public void setMappingActive(bool mappingActive)
-        {
-            _mappingActive = mappingActive;
-        }
-
         public java.util.List getClonedRules()
         {
             return _clonedRules;
-        }
-
-        public void setClonedRules(java.util.List clonedRules)
-        {
-            _clonedRules = clonedRules;
         }
 
         public java.util.List getMappedRules()
@@ -55,19 +45,9 @@ namespace com.velvevio.dottest.messages.rules
             return _mappedRules;
         }
 
-        public void setMappedRules(java.util.List mappedRules)
-        {
-            _mappedRules = mappedRules;
-        }
-
         public java.util.List getRuleIds()
         {
             return _ruleIds;
-        }
-
-        public void setRuleIds(java.util.List ruleIds)
-        {
-            _ruleIds = ruleIds;
         }
     }
 
@@ -89,29 +69,14 @@ namespace com.velvevio.dottest.messages.rules
             return _userPrimaryRules;
         }
 
-        public void setUserPrimaryRules(java.util.List userPrimaryRules)
-        {
-            _userPrimaryRules = userPrimaryRules;
-        }
-
         public java.util.List getUserSecondaryRules()
         {
             return _userSecondaryRules;
         }
 
-        public void setUserSecondaryRules(java.util.List userSecondaryRules)
-        {
-            _userSecondaryRules = userSecondaryRules;
-        }
-
         public java.util.List getTeamRules()
         {
             return _teamRules;
-        }
-
-        public void setTeamRules(java.util.List teamRules)
-        {
-            _teamRules = teamRules;
         }
     }
 

@@ -35,11 +35,6 @@ namespace com.velvevio.dottest.messages.scope
             _responseFile = responseFile;
         }
 
-        public string getAdditionalInfoFile()
-        {
-            return _additionalInfoFile;
-        }
-
         public void setAdditionalInfoFile(string additionalInfoFile)
         {
             _additionalInfoFile = additionalInfoFile;
@@ -154,11 +149,6 @@ namespace com.velvevio.dottest.messages.scope
         public string getProjectId()
         {
             return _projectId;
-        }
-
-        public string getOutputPath()
-        {
-            return _outputPath;
         }
 
         public void write(java.io.PrintWriter writer)

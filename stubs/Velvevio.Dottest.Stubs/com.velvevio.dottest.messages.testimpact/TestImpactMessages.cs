@@ -12,29 +12,14 @@ namespace com.velvevio.dottest.messages.testimpact
         private string _referenceReportFile;
         private string _sourcesRootDir;
 
-        public string getReferenceCoverageFile()
-        {
-            return _referenceCoverageFile;
-        }
-
         public void setReferenceCoverageFile(string referenceCoverageFile)
         {
             _referenceCoverageFile = referenceCoverageFile;
         }
 
-        public string getReferenceReportFile()
-        {
-            return _referenceReportFile;
-        }
-
         public void setReferenceReportFile(string referenceReportFile)
         {
             _referenceReportFile = referenceReportFile;
-        }
-
-        public string getSourcesRootDir()
-        {
-            return _sourcesRootDir;
         }
 
         public void setSourcesRootDir(string sourcesRootDir)
@@ -55,19 +40,9 @@ namespace com.velvevio.dottest.messages.testimpact
             return _isSuccessful;
         }
 
-        public void setIsSuccessful(bool isSuccessful)
-        {
-            _isSuccessful = isSuccessful;
-        }
-
         public java.util.List getTestPathsToExecute()
         {
             return _testPathsToExecute;
-        }
-
-        public void setTestPathsToExecute(java.util.List testPathsToExecute)
-        {
-            _testPathsToExecute = testPathsToExecute;
         }
     }
 }

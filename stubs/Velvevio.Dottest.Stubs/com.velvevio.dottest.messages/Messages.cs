@@ -75,11 +75,6 @@ namespace com.velvevio.dottest.messages
         {
             return _isIdeRun;
         }
-
-        public void setIsIdeRun(bool isIdeRun)
-        {
-            _isIdeRun = isIdeRun;
-        }
     }
 
     [Serializable]
@@ -90,11 +85,6 @@ namespace com.velvevio.dottest.messages
         public UpdateLoggersRequestMessage(string loggingDir)
         {
             _loggingDir = loggingDir;
-        }
-
-        public string getLoggingDir()
-        {
-            return _loggingDir;
         }
     }
 
@@ -126,11 +116,6 @@ namespace com.velvevio.dottest.messages
         public string[] getTags()
         {
             return _tags;
-        }
-
-        public void setTags(string[] tags)
-        {
-            _tags = tags;
         }
     }
 }
