@@ -7,12 +7,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
-using System.Xml.Linq;
 using Velvevio.Dottest.Common.Api.Progress;
 using Velvevio.Dottest.Logging;
 using Velvevio.Dottest.Tool.Common.Enums;
-using Velvevio.Dottest.Tool.Common.IO.Wildcards;
-using Velvevio.Dottest.Tool.Common.RuntimeInfo;
 
 namespace Velvevio.Dottest.Solutions.Impl
 {

@@ -4,17 +4,12 @@ using System;
 
 namespace com.velvevio.dottest.messages.results
 {
-    // What a suite and a test have alike: an id, a name, where it is, and relations such as "pr" to ids.
+    // What a suite and a test have alike: an id, a name and relations such as "pr" to ids, besides where it is.
     [Serializable]
-    public abstract class SerializableTestElement
+    public abstract class SerializableTestElement : SerializableViolationLocation
     {
         private string _id;
         private string _name;
-        private string _file;
-        private int _startingLine;
-        private int _startingLineOffset;
-        private int _endingLine;
-        private int _endingLineOffset;
         private java.util.Hashtable _relations;
 
         public string getId()
@@ -37,56 +32,6 @@ namespace com.velvevio.dottest.messages.results
             _name = name;
         }
 
-        public string getFile()
-        {
-            return _file;
-        }
-
-        public void setFile(string file)
-        {
-            _file = file;
-        }
-
-        public int getStartingLine()
-        {
-            return _startingLine;
-        }
-
-        public void setStartingLine(int startingLine)
-        {
-            _startingLine = startingLine;
-        }
-
-        public int getStartingLineOffset()
-        {
-            return _startingLineOffset;
-        }
-
-        public void setStartingLineOffset(int startingLineOffset)
-        {
-            _startingLineOffset = startingLineOffset;
-        }
-
-        public int getEndingLine()
-        {
-            return _endingLine;
-        }
-
-        public void setEndingLine(int endingLine)
-        {
-            _endingLine = endingLine;
-        }
-
-        public int getEndingLineOffset()
-        {
-            return _endingLineOffset;
-        }
-
-        public void setEndingLineOffset(int endingLineOffset)
-        {
-            _endingLineOffset = endingLineOffset;
-        }
-
         public java.util.Hashtable getRelations()
         {
             return _relations;
@@ -102,62 +47,7 @@ namespace com.velvevio.dottest.messages.results
     [Serializable]
     public class SerializableTestSuite : SerializableTestElement
     {
-        private string _projectName;
-        private string _projectId;
-        private string _projectPath;
-        private string _projectRelativePath;
-        private string _projectDir;
         private SerializableTest[] _children;
-
-        public string getProjectName()
-        {
-            return _projectName;
-        }
-
-        public void setProjectName(string projectName)
-        {
-            _projectName = projectName;
-        }
-
-        public string getProjectId()
-        {
-            return _projectId;
-        }
-
-        public void setProjectId(string projectId)
-        {
-            _projectId = projectId;
-        }
-
-        public string getProjectPath()
-        {
-            return _projectPath;
-        }
-
-        public void setProjectPath(string projectPath)
-        {
-            _projectPath = projectPath;
-        }
-
-        public string getProjectRelativePath()
-        {
-            return _projectRelativePath;
-        }
-
-        public void setProjectRelativePath(string projectRelativePath)
-        {
-            _projectRelativePath = projectRelativePath;
-        }
-
-        public string getProjectDir()
-        {
-            return _projectDir;
-        }
-
-        public void setProjectDir(string projectDir)
-        {
-            _projectDir = projectDir;
-        }
 
         public SerializableTest[] getChildren()
         {
