@@ -35,7 +35,7 @@ namespace Velvevio.Dottest.Tool.App.Tests
         public void SampleSolutionBuildsWithTheDotnetBuilder()
         {
             string sample = TestFiles.CopyData("Sample");
-            string log = Path.Combine(sample, "build.log");
+            string log = Path.Combine(sample, "logs", "build.log");
 
             var report = Build(Path.Combine(sample, "Sample.sln"), "dottest.build.output_full_path=" + log);
 

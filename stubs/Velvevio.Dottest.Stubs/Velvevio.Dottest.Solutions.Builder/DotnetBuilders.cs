@@ -69,7 +69,7 @@ namespace Velvevio.Dottest.Solutions.Builder
             }
         }
 
-        // Output goes to the file named by dottest.build.output_full_path; lines with ": error " are the errors.
+        // Output goes to the file named by dottest.build.output_full_path (its folder is made first); lines with ": error " are the errors.
         internal IBuildResult Build(string target, string configuration, string platform, IConfiguration settings, IConsole console)
         {
             console.WriteLine("Building " + target + " (" + configuration + "|" + platform + ") with " + Name);
@@ -92,6 +92,7 @@ namespace Velvevio.Dottest.Solutions.Builder
             }
             if (!string.IsNullOrEmpty(logPath))
             {
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(logPath)));
                 File.AppendAllText(logPath, "dotnet " + arguments + Environment.NewLine + output + Environment.NewLine);
             }
             return (exitCode, output.ToString());
