@@ -19,6 +19,7 @@ using com.velvevio.dottest.messages.results;
 using com.velvevio.dottest.messages.rules;
 using com.velvevio.dottest.messages.scope;
 using com.velvevio.dottest.messages.telemetry;
+using com.velvevio.dottest.messages.testimpact;
 
 namespace Velvevio.Dottest.Engine
 {
@@ -70,6 +71,7 @@ namespace Velvevio.Dottest.Engine
                 _client.addMessageReceivedEventListener(request, new Listener(RefuseLicense));
             }
             On<ProcessScopeRequestMessage>(AnswerScope);
+            On<ImpactedTestsRequestMessage>(AnswerImpactedTests);
             On<ReportResultsRequest>(m => _report.AddResults(SerializableResultsCollection.deserialize(new java.io.File(m.getRequestFile()))));
             On<ProcessStaticCoverageMessage>(m => _report.AddStaticCoverage(m.getCoverageFiles()));
             On<ProcessDynamicCoverageRequestMessage>(m =>
@@ -269,6 +271,25 @@ namespace Velvevio.Dottest.Engine
                 writer.close();
             }
             _client.sendMessage(new ProcessScopeResponseMessage());
+        }
+
+        // The tests the reference report lists (report.xml's <test id>); not successful when it cannot be read.
+        private void AnswerImpactedTests(ImpactedTestsRequestMessage request)
+        {
+            var response = new ImpactedTestsResponseMessage();
+            try
+            {
+                foreach (var test in System.Xml.Linq.XDocument.Load(LocalPath(request.getReferenceReportFile())).Descendants("test"))
+                {
+                    response.getTestPathsToExecute().add((string)test.Attribute("id"));
+                }
+                response.setIsSuccessful(true);
+            }
+            catch (Exception e)
+            {
+                Log("Reference report not read: " + e.Message);
+            }
+            _client.sendMessage(response);
         }
 
         // report.location, else reports/ in the folder dottestcli runs in.

@@ -19,6 +19,7 @@ namespace Velvevio.Dottest.Engine
         private readonly List<SerializableViolation> _violations = new List<SerializableViolation>();
         private readonly List<FlowAnalysisSerializableViolation> _flowViolations = new List<FlowAnalysisSerializableViolation>();
         private readonly List<SerializableTestSuite> _suites = new List<SerializableTestSuite>();
+        private readonly Dictionary<string, string> _failures = new Dictionary<string, string>();
         private readonly HashSet<string> _coverable = new HashSet<string>();
         private readonly HashSet<string> _covered = new HashSet<string>();
 
@@ -31,6 +32,7 @@ namespace Velvevio.Dottest.Engine
                 _violations.Clear();
                 _flowViolations.Clear();
                 _suites.Clear();
+                _failures.Clear();
                 _coverable.Clear();
                 _covered.Clear();
             }
@@ -59,6 +61,10 @@ namespace Velvevio.Dottest.Engine
                 _violations.AddRange(results.getCodingStandardsViolations().toArray().Cast<SerializableViolation>());
                 _flowViolations.AddRange(results.getFlowAnalysisViolations().toArray().Cast<FlowAnalysisSerializableViolation>());
                 _suites.AddRange(results.getExecutionResults().toArray().Cast<SerializableTestSuite>());
+                foreach (SerializableExecutionViolation failure in results.getExecutionViolations().toArray())
+                {
+                    _failures[failure.getTestCaseId() ?? string.Empty] = failure.getMessage();
+                }
             }
         }
 
@@ -117,7 +123,7 @@ namespace Velvevio.Dottest.Engine
                         _flowViolations.Select(v => Violation(v.getRuleId(), v.getMessage(), v.getResultLocation()))),
                     new XElement("tests", new XAttribute("total", tests.Count), new XAttribute("passed", passed), new XAttribute("failed", failed),
                         tests.Select(t => new XElement("test", new XAttribute("id", t.getId() ?? string.Empty), new XAttribute("name", t.getName() ?? string.Empty),
-                            new XAttribute("status", t.getStatus() ?? string.Empty)))),
+                            new XAttribute("status", t.getStatus() ?? string.Empty), _failures.TryGetValue(t.getId() ?? string.Empty, out string failure) ? failure : null))),
                     new XElement("coverage", new XAttribute("covered", covered), new XAttribute("coverable", _coverable.Count)));
                 Directory.CreateDirectory(directory);
                 string path = Path.Combine(directory, "report.xml");

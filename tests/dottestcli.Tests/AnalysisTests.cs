@@ -1,12 +1,20 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Xml.Linq;
 using com.velvevio.dottest.messages.configuration;
 using Velvevio.Dottest.Common.Progress;
+using Velvevio.Dottest.Foundation.ReturnCodes;
 using Velvevio.Dottest.Rules.Manifest.API;
+using Velvevio.Dottest.Solutions;
+using Velvevio.Dottest.Solutions.Analyzer.VSTest;
 using Velvevio.Dottest.Solutions.Impl;
+using Velvevio.Dottest.Tool.App.CommandLine;
+using Velvevio.Dottest.Tool.App.SetupProblems;
 using Velvevio.Dottest.Tool.App.Solutions;
 using Velvevio.Dottest.Tool.App.TestConfig.Rules;
+using Velvevio.Dottest.Tool.Common.Exceptions;
 using Xunit;
 
 namespace Velvevio.Dottest.Tool.App.Tests
@@ -22,12 +30,12 @@ namespace Velvevio.Dottest.Tool.App.Tests
             _engine = engine;
         }
 
-        // The builtin test configuration, as the engine finds it.
-        private ToolRulesTestConfig RulesConfig()
+        // A test configuration (the builtin one unless named), as the engine finds it.
+        private ToolRulesTestConfig RulesConfig(string url = "builtin://Recommended")
         {
             var request = new TestConfigurationsRequestMessage();
             request.setBuiltinConfigsDir(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "configs", "builtin"));
-            request.getConfigurationUrls().add("builtin://Recommended");
+            request.getConfigurationUrls().add(url);
             var response = _engine.Process.SendRequestWaitForResponse<TestConfigurationsRequestMessage, TestConfigurationsResponseMessage>(
                 request, TimeSpan.FromMinutes(1), DummyProgress.Instance);
             return new ToolRulesTestConfig((TestConfigurationMessagePart)response.getConfigurations().get(0), new IRule[0], new IRule[0]);
@@ -93,6 +101,63 @@ namespace Velvevio.Dottest.Tool.App.Tests
 
             _engine.Report(() => Analyze(solution, new string[0]));
             Assert.True(File.Exists(assembly));
+        }
+
+        // Behind the unit-testing licence check: the solution resolved, its configuration and scope computed as
+        // AbstractSolutionAnalyzer.AnalyzeSolution does, the VSTest session configured and the test impact and the VSTest
+        // analyzer run as AnalyzeSolutionDefinition does; the console writes to text.
+        private void RunTests(StringWriter text, string solution, params string[] switches)
+        {
+            var console = EngineLinkTests.Console(text);
+            var commandLine = TestCommandLine.Parse(new[] { "-solution", solution }.Concat(switches).ToArray());
+            var rulesConfig = RulesConfig(TestFiles.Data("UnitTests/UnitTests.properties"));
+            using (var analyzer = new SolutionsAnalyzer(commandLine, _engine.Process, ScopeTests.Settings(), rulesConfig, console, AppDomain.CurrentDomain.BaseDirectory, false))
+            {
+                var definition = ((ISolutionInfo)SolutionsFactory.CreateContainer(new[] { solution }).Children.Single()).ResolveSolution(DummyProgress.Instance);
+                object configuration = Call(typeof(AbstractSolutionAnalyzer), analyzer, "InitializeConfiguration", definition, console);
+                object scope = Call(typeof(AbstractSolutionAnalyzer), analyzer, "ComputeSolutionScope", definition, configuration, DummyProgress.Instance);
+                VSTestAnalyzerService.Instance.ConfigureSession(ScopeTests.Settings(), rulesConfig, console, new SetupProblemReporter(_engine.Process),
+                    AppDomain.CurrentDomain.BaseDirectory, new TestTagFilterParser().GetRelationTagsFilter(commandLine));
+                Assert.True(VSTestAnalyzerService.Instance.IsEnabled);
+                Assert.False(VSTestAnalyzerService.Instance.IsUnitTestingLicensed);
+
+                object tiaScope = commandLine.TiaReferenceReportPath == null ? null : Call(typeof(SolutionsAnalyzer), analyzer, "RunTestImpact", definition);
+                Call(typeof(SolutionsAnalyzer), analyzer, "RunVSTestAnalyzer", definition, scope, configuration, tiaScope, Call(typeof(SolutionsAnalyzer), analyzer, "GetRelationTags", DummyProgress.Instance), DummyProgress.Instance);
+            }
+        }
+
+        private static object Call(Type declaringType, SolutionsAnalyzer analyzer, string method, params object[] args)
+        {
+            return declaringType.GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(analyzer, args);
+        }
+
+        [Fact]
+        public void UnitTestsRunNarrowedByTagsAndTestImpact()
+        {
+            string tests = TestFiles.CopyData("UnitTests");
+            string solution = Path.Combine(tests, "UnitTests.sln");
+            string coverage = Path.Combine(tests, "coverage.xml");
+            File.WriteAllText(coverage, "<coverage/>");
+
+            var report = _engine.Report(() => RunTests(new StringWriter(), solution));
+            Assert.Equal(3, _engine.LastReport.getTestCasesCount());
+            Assert.Equal(2, _engine.LastReport.getPassedTestCasesCount());
+            Assert.Equal(1, _engine.LastReport.getFailedTestCasesCount());
+            Assert.Contains("Expected: 5", report.Descendants("test").Single(t => t.Attribute("id").Value == "ProjT.CalcTests.FailsOnPurpose").Value);
+
+            report = _engine.Report(() => RunTests(new StringWriter(), solution, "-testTagFilter", "pr=12"));
+            Assert.Equal(new[] { "ProjT.CalcTests.TaggedWithPullRequest" }, report.Descendants("test").Select(t => t.Attribute("id").Value));
+
+            string reference = Path.Combine(tests, "reference.xml");
+            new XElement("report", new XElement("tests", new XElement("test", new XAttribute("id", "ProjT.CalcTests.AddsTwoNumbers")))).Save(reference);
+            report = _engine.Report(() => RunTests(new StringWriter(), solution, "-referenceReportFile", reference, "-referenceCoverageFile", coverage));
+            Assert.Equal(new[] { "ProjT.CalcTests.AddsTwoNumbers" }, report.Descendants("test").Select(t => t.Attribute("id").Value));
+
+            var console = new StringWriter();
+            var error = Assert.Throws<TargetInvocationException>(() => RunTests(console, solution, "-referenceReportFile", solution, "-referenceCoverageFile", coverage));
+            Assert.IsType<DotTestTiaCriticalException>(error.InnerException);
+            Assert.Contains("Test Impact Analysis encountered an internal error.", console.ToString());
+            Assert.Equal(DottestcliReturnCodes.DOTTESTCLI_TEST_IMPACT_CRITICAL_ERROR, DottestcliReturnCode.Instance.ReturnCode);
         }
     }
 }

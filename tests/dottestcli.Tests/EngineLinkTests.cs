@@ -11,7 +11,6 @@ using com.velvevio.dottest.messages.license;
 using com.velvevio.dottest.messages.localsettings;
 using com.velvevio.dottest.messages.problems;
 using com.velvevio.dottest.messages.report;
-using com.velvevio.dottest.messages.testimpact;
 using Velvevio.Dottest.Common.Api.Console;
 using Velvevio.Dottest.Common.Console;
 using Velvevio.Dottest.Common.Progress;
@@ -75,8 +74,8 @@ namespace Velvevio.Dottest.Tool.App.Tests
 
             var answer = process.SendRequestWaitForResponse<RuntimeModeRequestMessage, RuntimeModeResponseMessage>(new RuntimeModeRequestMessage(), Timeout);
             Assert.False(answer.getIsIdeRun());
-            Assert.Null(process.SendRequestWaitForResponse<ImpactedTestsRequestMessage, ImpactedTestsResponseMessage>(
-                new ImpactedTestsRequestMessage(), TimeSpan.FromMilliseconds(500)));
+            Assert.Null(process.SendRequestWaitForResponse<AnalysisStartedMessage, RuntimeModeResponseMessage>(
+                new AnalysisStartedMessage(), TimeSpan.FromMilliseconds(500)));
 
             var watch = Stopwatch.StartNew();
             process.Dispose();

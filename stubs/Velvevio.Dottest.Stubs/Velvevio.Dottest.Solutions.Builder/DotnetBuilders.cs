@@ -79,7 +79,7 @@ namespace Velvevio.Dottest.Solutions.Builder
             return new BuildResult(run.ExitCode == 0, message, errors.Length > 0 ? errors : null, Name, DotnetVersion.Value);
         }
 
-        private static (int ExitCode, string Output) Run(string arguments, string logPath)
+        internal static (int ExitCode, string Output) Run(string arguments, string logPath)
         {
             var output = new StringWriter();
             int exitCode;

@@ -17,6 +17,11 @@ namespace com.velvevio.dottest.messages.testimpact
             _referenceCoverageFile = referenceCoverageFile;
         }
 
+        public string getReferenceReportFile()
+        {
+            return _referenceReportFile;
+        }
+
         public void setReferenceReportFile(string referenceReportFile)
         {
             _referenceReportFile = referenceReportFile;
@@ -38,6 +43,11 @@ namespace com.velvevio.dottest.messages.testimpact
         public bool getIsSuccessful()
         {
             return _isSuccessful;
+        }
+
+        public void setIsSuccessful(bool isSuccessful)
+        {
+            _isSuccessful = isSuccessful;
         }
 
         public java.util.List getTestPathsToExecute()
