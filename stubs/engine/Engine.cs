@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
+using System.Xml.Linq;
 using com.velvevio.dottest.communicator;
 using com.velvevio.dottest.messages;
 using com.velvevio.dottest.messages.analysis;
@@ -279,7 +280,7 @@ namespace Velvevio.Dottest.Engine
             var response = new ImpactedTestsResponseMessage();
             try
             {
-                foreach (var test in System.Xml.Linq.XDocument.Load(LocalPath(request.getReferenceReportFile())).Descendants("test"))
+                foreach (var test in XDocument.Load(LocalPath(request.getReferenceReportFile())).Descendants("test"))
                 {
                     response.getTestPathsToExecute().add((string)test.Attribute("id"));
                 }

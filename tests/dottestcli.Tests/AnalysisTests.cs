@@ -110,13 +110,14 @@ namespace Velvevio.Dottest.Tool.App.Tests
         {
             var console = EngineLinkTests.Console(text);
             var commandLine = TestCommandLine.Parse(new[] { "-solution", solution }.Concat(switches).ToArray());
+            var settings = ScopeTests.Settings();
             var rulesConfig = RulesConfig(TestFiles.Data("UnitTests/UnitTests.properties"));
-            using (var analyzer = new SolutionsAnalyzer(commandLine, _engine.Process, ScopeTests.Settings(), rulesConfig, console, AppDomain.CurrentDomain.BaseDirectory, false))
+            using (var analyzer = new SolutionsAnalyzer(commandLine, _engine.Process, settings, rulesConfig, console, AppDomain.CurrentDomain.BaseDirectory, false))
             {
                 var definition = ((ISolutionInfo)SolutionsFactory.CreateContainer(new[] { solution }).Children.Single()).ResolveSolution(DummyProgress.Instance);
                 object configuration = Call(typeof(AbstractSolutionAnalyzer), analyzer, "InitializeConfiguration", definition, console);
                 object scope = Call(typeof(AbstractSolutionAnalyzer), analyzer, "ComputeSolutionScope", definition, configuration, DummyProgress.Instance);
-                VSTestAnalyzerService.Instance.ConfigureSession(ScopeTests.Settings(), rulesConfig, console, new SetupProblemReporter(_engine.Process),
+                VSTestAnalyzerService.Instance.ConfigureSession(settings, rulesConfig, console, new SetupProblemReporter(_engine.Process),
                     AppDomain.CurrentDomain.BaseDirectory, new TestTagFilterParser().GetRelationTagsFilter(commandLine));
                 Assert.True(VSTestAnalyzerService.Instance.IsEnabled);
                 Assert.False(VSTestAnalyzerService.Instance.IsUnitTestingLicensed);

@@ -98,16 +98,17 @@ namespace Velvevio.Dottest.Solutions.Analyzer.VSTest
         private static void ReadTrx(XDocument trx, List<SerializableTestSuite> suites, List<SerializableExecutionViolation> violations)
         {
             var methods = trx.Descendants(Trx + "UnitTest").ToDictionary(test => (string)test.Attribute("id"), test => test.Element(Trx + "TestMethod"));
-            foreach (var testClass in trx.Descendants(Trx + "UnitTestResult").GroupBy(result => (string)methods[(string)result.Attribute("testId")].Attribute("className")))
+            foreach (var testClass in trx.Descendants(Trx + "UnitTestResult").Select(result => (Result: result, Method: methods[(string)result.Attribute("testId")]))
+                         .GroupBy(run => (string)run.Method.Attribute("className")))
             {
                 var suite = new SerializableTestSuite();
                 suite.setId(testClass.Key);
                 suite.setName(testClass.Key);
                 var tests = new List<SerializableTest>();
-                foreach (var result in testClass)
+                foreach (var (result, testMethod) in testClass)
                 {
                     var test = new SerializableTest();
-                    string method = (string)methods[(string)result.Attribute("testId")].Attribute("name");
+                    string method = (string)testMethod.Attribute("name");
                     test.setId(testClass.Key + "." + method);
                     test.setName(method);
                     test.setStatus((string)result.Attribute("outcome"));
