@@ -159,6 +159,8 @@ namespace Velvevio.Dottest.Tool.App.Solutions
                         if (progress.IsCanceled)
                         {
                             LOG.Info("Analysis cancelled by user!");
+                            foreach (ISolutionAnalyzer notRun in enabledStandardsAnalyzers.SkipWhile(analyzer => analyzer != standardsAnalyzer).Concat<ISolutionAnalyzer>(enabledExecutionAnalyzers))
+                                notRun.Uninitialize(progress.Sub());
                             throw new ApplicationException("Analysis cancelled!");
                         }
                         try
@@ -194,6 +196,8 @@ namespace Velvevio.Dottest.Tool.App.Solutions
                         if (progress.IsCanceled)
                         {
                             LOG.Info("Analysis cancelled by user!");
+                            foreach (IExecutionSolutionAnalyzer notRun in enabledExecutionAnalyzers.SkipWhile(analyzer => analyzer != executionAnalyzer))
+                                notRun.Uninitialize(progress.Sub());
                             throw new ApplicationException("Analysis cancelled!");
                         }
                         try
@@ -522,28 +526,28 @@ namespace Velvevio.Dottest.Tool.App.Solutions
             foreach (DottestServiceReference reference in
               DottestServicesProvider.GetServiceReferences<ICodingStandardsSolutionAnalyzer>(GetType()))
             {
-                var service = DottestServicesProvider.GetService<ICodingStandardsSolutionAnalyzer>(GetType(), reference);
                 try
                 {
+                    var service = DottestServicesProvider.GetService<ICodingStandardsSolutionAnalyzer>(GetType(), reference);
                     analyzers.Add(service);
                 }
                 catch (Exception e)
                 {
-                    LOG.Error("Initialization of following analyzer failed: " + service.GetType().Name, e);
+                    LOG.Error("Initialization of following analyzer failed: " + reference, e);
                 }
             }
 
             foreach (DottestServiceReference reference in
               DottestServicesProvider.GetServiceReferences<IExecutionSolutionAnalyzer>(GetType()))
             {
-                var service = DottestServicesProvider.GetService<IExecutionSolutionAnalyzer>(GetType(), reference);
                 try
                 {
+                    var service = DottestServicesProvider.GetService<IExecutionSolutionAnalyzer>(GetType(), reference);
                     analyzers.Add(service);
                 }
                 catch (Exception e)
                 {
-                    LOG.Error("Initialization of following analyzer failed: " + service.GetType().Name, e);
+                    LOG.Error("Initialization of following analyzer failed: " + reference, e);
                 }
             }
             return analyzers;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -6,15 +7,18 @@ using System.Xml.Linq;
 using com.velvevio.dottest.messages.configuration;
 using Velvevio.Dottest.Common.Progress;
 using Velvevio.Dottest.Foundation.ReturnCodes;
+using Velvevio.Dottest.Parser;
 using Velvevio.Dottest.Rules.Manifest.API;
 using Velvevio.Dottest.Solutions;
 using Velvevio.Dottest.Solutions.Analyzer.VSTest;
 using Velvevio.Dottest.Solutions.Impl;
+using Velvevio.Dottest.Symbols.Localizers;
 using Velvevio.Dottest.Tool.App.CommandLine;
 using Velvevio.Dottest.Tool.App.SetupProblems;
 using Velvevio.Dottest.Tool.App.Solutions;
 using Velvevio.Dottest.Tool.App.TestConfig.Rules;
 using Velvevio.Dottest.Tool.Common.Exceptions;
+using Velvevio.Dottest.UnitTests.Api.Model;
 using Xunit;
 
 namespace Velvevio.Dottest.Tool.App.Tests
@@ -90,7 +94,6 @@ namespace Velvevio.Dottest.Tool.App.Tests
         [Fact]
         public void NoBuildSwitchAndSettingSkipTheBuild()
         {
-            EngineFixture.ResetBuilders();
             string sample = TestFiles.CopyData("Sample");
             string solution = Path.Combine(sample, "Sample.sln");
             string assembly = Path.Combine(sample, "ProjA", "bin", "Debug", "net10.0", "ProjA.dll");
@@ -159,6 +162,31 @@ namespace Velvevio.Dottest.Tool.App.Tests
             Assert.IsType<DotTestTiaCriticalException>(error.InnerException);
             Assert.Contains("Test Impact Analysis encountered an internal error.", console.ToString());
             Assert.Equal(DottestcliReturnCodes.DOTTESTCLI_TEST_IMPACT_CRITICAL_ERROR, DottestcliReturnCode.Instance.ReturnCode);
+        }
+
+        // The results listener sends executed xUnit suites to the engine: when the explorer knows no location
+        // of a suite or of a parameterized test, and when the same fixture is reported again.
+        [Fact]
+        public void ExecutedSuitesWithoutLocationsAndRepeatedFixturesReachTheReport()
+        {
+            var locations = new Dictionary<string, KeyValuePair<AssemblyLocalizer, LocalizerExplorer>>
+            {
+                ["ProjT"] = new KeyValuePair<AssemblyLocalizer, LocalizerExplorer>(new AssemblyLocalizer("ProjT"), new LocalizerExplorer())
+            };
+            var listener = new JavaCheckerDriverListener(_engine.Process, null, locations);
+            var solution = SolutionsFactory.CreateContainer(new[] { TestFiles.Data("UnitTests/UnitTests.sln") }).Children.Single();
+            Func<bool, TestSuiteDefinition> suite = parameterized =>
+            {
+                var definition = new TestSuiteDefinition { Name = "ProjT.CalcTests", Assembly = "ProjT.dll", TestingFramework = UnitTestingFramework.XUnit, IsParameterizedSuite = parameterized };
+                definition.Tests.Add(new TestDefinition { ParentSuite = definition, Id = "ProjT.CalcTests.Adds", Name = "Adds", MethodName = "Adds", Status = Status.PASSED });
+                return definition;
+            };
+
+            var report = _engine.Report(() => listener.AfterTestsExecuted(solution, new[] { suite(false), suite(false), suite(true) }));
+
+            var tests = report.Descendants("test").ToList();
+            Assert.Equal(3, tests.Select(t => t.Attribute("id").Value).Distinct().Count());
+            Assert.Equal("ProjT.CalcTests", tests.Last().Attribute("name").Value);
         }
     }
 }

@@ -17,7 +17,6 @@ namespace Velvevio.Dottest.Tool.App.Tests
         public BuildTests(EngineFixture engine)
         {
             _engine = engine;
-            EngineFixture.ResetBuilders();
         }
 
         private System.Xml.Linq.XDocument Build(string solutionPath, params string[] settings)
@@ -57,7 +56,10 @@ namespace Velvevio.Dottest.Tool.App.Tests
         [Fact]
         public void BuilderIdThatIsNotRegisteredLeavesNoBuilder()
         {
-            var problem = Build(Path.Combine(TestFiles.CopyData("Sample"), "Sample.sln"), "dottest.build.builder_id=visualstudio").Descendants("problem").Single();
+            string solution = Path.Combine(TestFiles.CopyData("Sample"), "Sample.sln");
+            Assert.Empty(Build(solution).Descendants("problem"));
+
+            var problem = Build(solution, "dottest.build.builder_id=visualstudio").Descendants("problem").Single();
 
             Assert.Equal(Resources.Messages.BUILDERS_MISSING, problem.Attribute("message").Value);
         }

@@ -48,12 +48,6 @@ namespace Velvevio.Dottest.Tool.App.Tests
 
         internal GenerateReportResponseMessage LastReport { get; private set; }
 
-        // SolutionBuildUtil keeps the builders it first found; a test that builds chooses afresh.
-        internal static void ResetBuilders()
-        {
-            typeof(Solutions.SolutionBuildUtil).GetField("_builders", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-        }
-
         public void Dispose()
         {
             Process.Dispose();

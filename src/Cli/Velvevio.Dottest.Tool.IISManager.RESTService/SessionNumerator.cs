@@ -34,9 +34,10 @@ namespace Velvevio.Dottest.Tool.IISManager.RESTService
                     return res;
                 }
 
-                if (Int32.TryParse(numeratorValue[1], out res))
+                int last;
+                if (Int32.TryParse(numeratorValue[1], out last))
                 {
-                    ++res;
+                    res = last + 1;
                     UpdateNumeratorFile(res, numeratorPath);
                     return res;
                 }

@@ -104,6 +104,8 @@ namespace Velvevio.Dottest.Tool.App
                     
                     if (!wasSignalled) 
                     {
+                        ipcEvent.Close();
+                        ipcEvent = null;
                         throw new ApplicationException("Failed to acquire lock with timeout: " + timeout);
                     }                  
                    

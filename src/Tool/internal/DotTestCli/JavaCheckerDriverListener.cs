@@ -341,7 +341,7 @@ namespace Velvevio.Dottest.Tool.App
                 {
                     explorer = explorerFor.Value;
                     parentSuiteLocalizer = CreateTypeLocalizer(explorerFor.Key, suiteDefinition.Name);
-                    var location = explorer.GetLocalizerLocation(parentSuiteLocalizer).First();
+                    var location = explorer.GetLocalizerLocation(parentSuiteLocalizer).FirstOrDefault();
                     if (suiteLocation == null)
                     {
                         suiteLocation = location;
@@ -508,8 +508,8 @@ namespace Velvevio.Dottest.Tool.App
                     TypeLocalizer voidTypeLocalizer = BaseTypesLocalizersCollection.GetTypeLocalizer("void");
                     MethodLocalizer methodLocalizer = parentSuiteLocalizer.ConstructMethodLocalizer(testDefinition.MethodName, voidTypeLocalizer,
                         new TypeLocalizer[0], false, MethodKind.Action);
-                    var location = explorer.GetLocalizerLocation(methodLocalizer).First();
-                    if (parentTest.getFile() == null)
+                    var location = explorer.GetLocalizerLocation(methodLocalizer).FirstOrDefault();
+                    if (location != null && parentTest.getFile() == null)
                     {
                         parentTest.setFile(location.FileResource.Path);
                     }
@@ -560,7 +560,7 @@ namespace Velvevio.Dottest.Tool.App
             var nUnitTest = new SerializableTest();
             if (!string.IsNullOrEmpty(idPrefix))
             {
-                nUnitTest.setId(idPrefix + "_" + testDefinition.Id);
+                nUnitTest.setId(idPrefix + "_" + testDefinition.Id + (fixtureNumerator.HasValue ? "_" + fixtureNumerator.ToString() : null));
             }
             else
             {

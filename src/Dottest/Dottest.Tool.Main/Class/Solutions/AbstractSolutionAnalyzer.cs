@@ -212,7 +212,7 @@ namespace Velvevio.Dottest.Tool.App.Solutions
         {
             List<IProjectInfo> incompatibleProjectList = new List<IProjectInfo>();
             bool configAndPlatformMathes = true;
-            string projectConfig = _commandLine.ProjectConfig;
+            string projectConfig = string.IsNullOrEmpty(_commandLine.ProjectConfig) ? _configuration.GetString("dottest.build.project_config") : _commandLine.ProjectConfig;
             string projectPlatform = string.IsNullOrEmpty(_commandLine.TargetPlatform) ? _configuration.GetString("dottest.build.target_platform") : _commandLine.TargetPlatform;
             var isPlatformAvailable = !string.IsNullOrEmpty(projectPlatform);
             if (!string.IsNullOrEmpty(projectConfig))
@@ -269,7 +269,7 @@ namespace Velvevio.Dottest.Tool.App.Solutions
                 {
                     if (!AreProjectConfigsAllowed(definition, out var incorrectProjects))
                     {
-                        LOG.Warn("Demanded configuration\target platform combination is not compatible with all projects. Cannot choose appropriate solution configuration for solution: " + definition);
+                        LOG.Warn("Demanded configuration\\target platform combination is not compatible with all projects. Cannot choose appropriate solution configuration for solution: " + definition);
                         console.Warn(string.Format(Messages.CONFIGURATION_NOT_EXISTS_IN_PROJECTS, projectConfig + "|" + platform), MessageSeverity.Warning);
                         foreach (var projectInfo in incorrectProjects)
                         {

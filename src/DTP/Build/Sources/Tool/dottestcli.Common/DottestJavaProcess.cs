@@ -224,7 +224,7 @@ namespace Velvevio.Dottest.Tool.App
 
         private void StopDottestJavaProcess()
         {
-            if (_server != null)
+            if (_server != null && _javaProcessRunner != null)
             {
                 LOG.Info("Sending exit message");
                 _server.sendMessage(new ExitMessage());
@@ -550,9 +550,9 @@ namespace Velvevio.Dottest.Tool.App
                                 waitForClientTimeout);
                         }
                     }
-
-                    _server.removeClientConnectedEventListener(listener);
                 }
+
+                _server.removeClientConnectedEventListener(listener);
             }
             LOG.Info("dotTEST Java process connected within: " + (DateTime.Now - _javaProcessStartTime));
         }

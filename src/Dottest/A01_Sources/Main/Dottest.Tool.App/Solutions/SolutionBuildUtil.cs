@@ -30,6 +30,8 @@ namespace Velvevio.Dottest.Tool.App.Solutions
         private static ILog LOG = Log.Get(typeof(SolutionBuildUtil));
 
         private static IList<ISolutionBuilder> _builders;
+        private static string _buildersIdFromSettings;
+        private static bool _buildersForFramework;
 
         /// <param name="progress">Progress of project build.</param>
         internal static void BuildSolution(ISolutionDefinition solution, ISolutionScopeComputer computer, ISolutionConfigurationDefinition solutionConfiguration, IConfiguration configuration, DottestJavaProcess javaProcess, ILeveledConsole console, IProgress progress)
@@ -281,12 +283,11 @@ namespace Velvevio.Dottest.Tool.App.Solutions
 
         private static IEnumerable<ISolutionBuilder> GetSolutionBuilders(IConfiguration configuration, bool containsFramework)
         {
-            if(_builders == null)
+            var builderIdFromSettings = configuration.GetString("dottest.build.builder_id");
+            if(_builders == null || _buildersIdFromSettings != builderIdFromSettings || _buildersForFramework != containsFramework)
             {
                 var builders = new List<ISolutionBuilder>(2);
                 var references = DottestServicesProvider.GetServiceReferences<ISolutionBuilder>(typeof(SolutionBuildUtil));
-
-                var builderIdFromSettings = configuration.GetString("dottest.build.builder_id");
 
                 string builderImplementationClass = containsFramework ? "visualstudio" : "dotnet";
                 string rescueBuilderImplementationClass = "msbuild";
@@ -333,6 +334,8 @@ namespace Velvevio.Dottest.Tool.App.Solutions
                                                                                          "The available builders are: " + StringUtil.Join(buildersAvailable, ", "));
                 }
                 _builders = builders;
+                _buildersIdFromSettings = builderIdFromSettings;
+                _buildersForFramework = containsFramework;
             }
             return _builders;
         }

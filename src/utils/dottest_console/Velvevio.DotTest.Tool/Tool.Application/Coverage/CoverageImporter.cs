@@ -125,7 +125,7 @@ namespace Velvevio.Dottest.Tool.App.Coverage
           tempPath = DirectoryUtil.PrepareTempDirectory();
           if ( !String.IsNullOrEmpty( tempPath ) )
           {
-            new ZipFile( staticData ).ExtractAll( tempPath );
+            using ( ZipFile zip = new ZipFile( staticData ) ) zip.ExtractAll( tempPath );
             staticCoverageCandidates =
               Directory.GetFiles( tempPath, "*.xml", SearchOption.AllDirectories );
             console.WriteLine( string.Format(
@@ -223,7 +223,7 @@ namespace Velvevio.Dottest.Tool.App.Coverage
           tempPath = DirectoryUtil.PrepareTempDirectory();
           if (!String.IsNullOrEmpty(tempPath))
           {
-            new ZipFile(dynamicPath).ExtractAll(tempPath);
+            using (ZipFile zip = new ZipFile(dynamicPath)) zip.ExtractAll(tempPath);
             assetPaths.Add(tempPath);
             console.WriteLine(string.Format(
               Messages.COVERAGE_DYNAMIC_REPORTING_FROM_ZIP, dynamicPath), MessageSeverity.NORMAL);
@@ -248,7 +248,7 @@ namespace Velvevio.Dottest.Tool.App.Coverage
                   string dest = Path.Combine(tempPath, Path.GetFileNameWithoutExtension(filePath));
                   console.WriteLine(string.Format(
                     Messages.COVERAGE_EXTRACTING_ARCHIVE, Path.GetFileName(filePath)), MessageSeverity.NORMAL);
-                  new ZipFile(filePath).ExtractAll(dest, ExtractExistingFileAction.OverwriteSilently);
+                  using (ZipFile zip = new ZipFile(filePath)) zip.ExtractAll(dest, ExtractExistingFileAction.OverwriteSilently);
                   console.WriteLine(string.Format(
                     Messages.COVERAGE_DYNAMIC_REPORTING_FROM_DIR, dest), MessageSeverity.NORMAL);
                   assetPaths.Add(dest);

@@ -33,7 +33,7 @@ namespace Velvevio.Dottest.Tool.App.Scope {
         public bool Accept(IArtifact artifact) {
             if (artifact is IFileDefinition && !string.IsNullOrEmpty(artifact.FullResourcePath) && Path.HasExtension(artifact.FullResourcePath)) {
                 string ext = Path.GetExtension(artifact.FullResourcePath);
-                return _supportedExtensions.Contains(ext);
+                return _supportedExtensions.Contains(ext, StringComparer.OrdinalIgnoreCase);
             }
 
             return true;

@@ -19,7 +19,7 @@ namespace Velvevio.Dottest.Tool.App.Solutions.Restore {
         }
 
         protected void Execute(ProcessStartInfo startInfo, IProgress progress, ILog log) {
-            using (var restoreLog = new StreamWriter(_outputPath)) {
+            using (var restoreLog = new StreamWriter(_outputPath, true)) {
                 try {
                     restoreLog.WriteLine(string.Format(RestoreMessagesRes.Executing, startInfo.FileName, startInfo.Arguments));
                     using (var processRunner = new ProcessSandboxRunner(startInfo))

@@ -42,7 +42,7 @@ namespace Velvevio.Dottest.Tool.App.Solutions.Restore {
                     bool isLast = counter == projectsFromSln.Length;
                     int percentage = CalculatePercentage(projectsFromSln.Length, counter, isLast);
                     progress.TimeNotification(TimeSpan.FromSeconds(5), RestoreMessagesRes.Message + ": " + percentage.ToString() + "%", isLast);
-                    _nugetExecutor.Restore(project.Location, GetPackagesPath(project.Location), console, progress);
+                    _nugetExecutor.Restore(project.Location, GetPackagesPath(project.Location), console, progress.Sub());
                     progress.Increment(1);
                     counter++;
                 }

@@ -286,9 +286,10 @@ namespace Velvevio.Dottest.Tool.App
       else
       {
         string root = pattern.Substring(0, pattern.Substring(0, wildcard).LastIndexOfAny(new char[2] { '/', '\\' }) + 1);
-        AntPathPattern antPathPattern = new AntPathPattern(pattern);
-        if (Directory.Exists(root))
-          matches.AddRange(Directory.GetFiles(root, "*", SearchOption.AllDirectories).Where(f => antPathPattern.IsMatch(f)).OrderBy(f => f));
+        string relative = root.Length == 0 ? "." + Path.DirectorySeparatorChar : string.Empty;
+        AntPathPattern antPathPattern = new AntPathPattern(relative + pattern);
+        if (Directory.Exists(relative + root))
+          matches.AddRange(Directory.GetFiles(relative + root, "*", SearchOption.AllDirectories).Where(f => antPathPattern.IsMatch(f)).OrderBy(f => f));
       }
       if (matches.Count == 0)
         this.ReportSetupProblem(reporter, console, string.Format(notFoundMessage, (object) pattern));

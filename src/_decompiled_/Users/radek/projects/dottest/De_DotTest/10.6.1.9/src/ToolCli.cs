@@ -560,7 +560,7 @@ namespace Velvevio.Dottest.Tool.App
       ToolRulesTestConfig toolRulesTestConfig = new ToolRulesTestConfig(testConfiguration, additionalRules, teamRules);
       IRulesTestConfig testConfig = (IRulesTestConfig) toolRulesTestConfig;
       MappingResponseMessage mappings = this.GetMappings();
-      if (mappings.isCompletedSuccessfully())
+      if (mappings != null && mappings.isCompletedSuccessfully())
       {
         if (mappings.isMappingActive())
           testConfig = (IRulesTestConfig) new MappedToolRulesTestConfig(toolRulesTestConfig, this.ToDictionary(mappings.getClonedRules()), this.ToDictionary(mappings.getMappedRules()));
@@ -612,7 +612,7 @@ namespace Velvevio.Dottest.Tool.App
     private MappingResponseMessage GetMappings()
     {
       MappingResponseMessage responseMessage = this._javaProcess.SendRequestWaitForResponse<MappingRequestMessage, MappingResponseMessage>(new MappingRequestMessage(), new TimeSpan(0, 2, 0));
-      if (responseMessage.isCompletedSuccessfully())
+      if (responseMessage != null && responseMessage.isCompletedSuccessfully())
       {
         this._mappingClonedRules = this.ToDictionary(responseMessage.getClonedRules());
         this._mappingMappedRules = this.ToDictionary(responseMessage.getMappedRules());
@@ -1124,7 +1124,7 @@ namespace Velvevio.Dottest.Tool.App
     {
       DottestToolApp._log.Info("Filtering test configuration for CQA run...");
       MappingResponseMessage mappings = this.GetMappings();
-      if (!mappings.isCompletedSuccessfully())
+      if (mappings == null || !mappings.isCompletedSuccessfully())
       {
         DottestToolApp._log.Error("Cannot get rule IDs and mappings from java process! See java.osgi.log for more details. Can not recognize rule IDs in test configuration.");
         return list;
@@ -1152,7 +1152,7 @@ namespace Velvevio.Dottest.Tool.App
       IProgress progress)
     {
       MappingResponseMessage mappings = this.GetMappings();
-      if (!mappings.isCompletedSuccessfully())
+      if (mappings == null || !mappings.isCompletedSuccessfully())
       {
         DottestToolApp._log.Error("Cannot get rule IDs and mappings from java process! See java.osgi.log for more details. Can not recognize rule IDs in test configuration.");
         return configMessageList;
@@ -1487,6 +1487,8 @@ namespace Velvevio.Dottest.Tool.App
       progress.BeginTask(100L);
       try
       {
+        if (this._analyzer != null)
+          this._analyzer.Dispose();
         this._analyzer = this.CreateAnalyzer(commandLine, config, console);
         if (this._analyzer == null)
           return;
