@@ -84,14 +84,14 @@ namespace Velvevio.Dottest.Tool.App
       }
       catch (DotTestCriticalException ex)
       {
-        DottestToolApp._log.Error("Critical problem: " + ex.Message, (Exception) ex);
+        DottestToolApp._log.Error("Critical problem: " + ex.Message, ex);
         console.Error(ex.Message);
         if (DottestcliReturnCode.Instance.ReturnCode == DottestcliReturnCodes.Success)
           DottestcliReturnCode.Instance.SetReturnCode(ex is CorruptedCommandLineArgsException ? DottestcliReturnCodes.InvalidCommandLine : DottestcliReturnCodes.CriticalError);
       }
       catch (CommunicationException ex)
       {
-        DottestToolApp._log.Error("Communication with the java part failed.", (Exception) ex);
+        DottestToolApp._log.Error("Communication with the java part failed.", ex);
         console.Error(ex.Message);
         DottestcliReturnCode.Instance.SetReturnCode(DottestcliReturnCodes.CriticalError);
       }
@@ -141,7 +141,7 @@ namespace Velvevio.Dottest.Tool.App
       bool valid = true;
       foreach (string path in ToolCommandLineInterfaceWrapper.Create(commandLine).Settings.Where(p => !File.Exists(p)))
       {
-        console.Error(string.Format(Messages.LOCALSETTINGS_FILE_NOT_EXIST, (object) path));
+        console.Error(string.Format(Messages.LOCALSETTINGS_FILE_NOT_EXIST, path));
         valid = false;
       }
       CommandLineValidator commandLineValidator = new CommandLineValidator(commandLine, this._javaProcess, console);
@@ -176,7 +176,7 @@ namespace Velvevio.Dottest.Tool.App
     {
       ILeveledConsole console = this._uiController.Console;
       IProgress rootProgress = this._uiController.RootProgress;
-      GenerateReportResponseMessage response = (GenerateReportResponseMessage) null;
+      GenerateReportResponseMessage response = null;
       rootProgress.BeginTask(1004L);
       try
       {
@@ -213,7 +213,7 @@ namespace Velvevio.Dottest.Tool.App
       this.InitializeReports(rootProgress.Sub(1L));
       GenerateReportRequestMessage message = new GenerateReportRequestMessage();
       GenerateReportResponseMessage response = CoverageImporter.RunImportCoverage(this._javaProcess, commandLine, this._uiController.Console, rootProgress.Sub(1L),
-        isCoverageLicensed, CommunicationTimeoutsResolver.ResolveTimeout((AbstractMessage) message, this._localSettings));
+        isCoverageLicensed, CommunicationTimeoutsResolver.ResolveTimeout(message, this._localSettings));
       if (response == null)
         return;
       this.ShowAnalysisSummary(this._uiController.Console, response);
@@ -224,7 +224,7 @@ namespace Velvevio.Dottest.Tool.App
       GenerateReportRequestMessage message = new GenerateReportRequestMessage();
       DottestToolApp._log.Info("Generating report for " + commandLine.SchemaId);
       return this._javaProcess.SendRequestWaitForResponse<GenerateReportRequestMessage, GenerateReportResponseMessage>(message,
-        CommunicationTimeoutsResolver.ResolveTimeout((AbstractMessage) message, this._localSettings), progress);
+        CommunicationTimeoutsResolver.ResolveTimeout(message, this._localSettings), progress);
     }
 
     private void ListConfigs(ILeveledConsole console, IProgress progress)
@@ -233,14 +233,14 @@ namespace Velvevio.Dottest.Tool.App
       message.setBuiltinConfigsDir(Path.Combine(DottestToolApp.GetDottestCliDir(), "configs\\builtin"));
       this.SetUpUserConfigsDirectories(message.getUserConfigsDir());
       TestConfigurationsResponseMessage responseMessage = this._javaProcess.SendRequestWaitForResponse<TestConfigurationsRequestMessage, TestConfigurationsResponseMessage>(message,
-        CommunicationTimeoutsResolver.ResolveTimeout((AbstractMessage) message, this._localSettings), progress);
+        CommunicationTimeoutsResolver.ResolveTimeout(message, this._localSettings), progress);
       if (responseMessage == null)
       {
         console.Error(Messages.PROBLEM_DURING_TEST_CONFIGURATION_INITIALIZATION);
         return;
       }
       console.Info(Messages.AVAILABLE_CONFIG_NAMES, MessageSeverity.Normal);
-      foreach (string name in IterableUtil.Adapt<string>((java.lang.Iterable) responseMessage.getAllAvailableConfigurations()).OrderBy<string, string>(x => x))
+      foreach (string name in IterableUtil.Adapt<string>(responseMessage.getAllAvailableConfigurations()).OrderBy<string, string>(x => x))
         console.Info(name, MessageSeverity.Normal);
     }
 
@@ -252,9 +252,9 @@ namespace Velvevio.Dottest.Tool.App
         if (pattern.EndsWith(".sln", StringComparison.OrdinalIgnoreCase))
           this.AddMatches(pattern, solutions, reporter, console, Messages.SOLUTION_FILES_NOT_FOUND);
         else
-          this.ReportSetupProblem(reporter, console, string.Format(Messages.SOLUTION_INVALID_EXTENSION, (object) pattern));
+          this.ReportSetupProblem(reporter, console, string.Format(Messages.SOLUTION_INVALID_EXTENSION, pattern));
       }
-      return (IList<string>) solutions;
+      return solutions;
     }
 
     private IList<string> FindProjects(ToolCommandLineInterface commandLine, SetupProblemReporter reporter, ILeveledConsole console, IProgress progress)
@@ -263,14 +263,14 @@ namespace Velvevio.Dottest.Tool.App
       foreach (string project in ToolCommandLineInterfaceWrapper.Create(commandLine).Projects)
       {
         if (project.EndsWith(".lst", StringComparison.OrdinalIgnoreCase))
-          this.ReadProjectsListFile(project, (IList<string>) patterns, console);
+          this.ReadProjectsListFile(project, patterns, console);
         else
           patterns.Add(project);
       }
       List<string> projects = new List<string>();
       foreach (string pattern in patterns)
         this.AddMatches(pattern, projects, reporter, console, Messages.PROJECT_FILES_NOT_FOUND);
-      return (IList<string>) projects;
+      return projects;
     }
 
     // A file, or the files that a pattern with wildcards matches below the folder before them.
@@ -292,7 +292,7 @@ namespace Velvevio.Dottest.Tool.App
           matches.AddRange(Directory.GetFiles(relative + root, "*", SearchOption.AllDirectories).Where(f => antPathPattern.IsMatch(f)).OrderBy(f => f));
       }
       if (matches.Count == 0)
-        this.ReportSetupProblem(reporter, console, string.Format(notFoundMessage, (object) pattern));
+        this.ReportSetupProblem(reporter, console, string.Format(notFoundMessage, pattern));
       found.AddRange(matches);
     }
 
@@ -309,18 +309,18 @@ namespace Velvevio.Dottest.Tool.App
       {
         IList<string> directories = ToolCommandLineInterfaceWrapper.Create(commandLine).WebSites.ToList<string>();
         IList<string> existing = directories.Where<string>(Directory.Exists).ToList<string>();
-        string problem = directories.Count == 0 ? Messages.WEBSITE_DIRECTORIES_NOT_FOUND : (existing.Count == 0 ? Messages.WEBSITE_DIRECTORIES_NOT_EXIST : (string) null);
+        string problem = directories.Count == 0 ? Messages.WEBSITE_DIRECTORIES_NOT_FOUND : (existing.Count == 0 ? Messages.WEBSITE_DIRECTORIES_NOT_EXIST : null);
         if (problem != null)
         {
           this.ReportSetupProblem(new SetupProblemReporter(this._javaProcess), console, problem);
           return;
         }
         if (existing.Count < directories.Count)
-          console.Warn(string.Format(Messages.WEBSITE_DIRECTORIES_SOME_NOT_EXIST, (object) string.Join(", ", directories.Except<string>(existing))), MessageSeverity.Warning);
+          console.Warn(string.Format(Messages.WEBSITE_DIRECTORIES_SOME_NOT_EXIST, string.Join(", ", directories.Except<string>(existing))), MessageSeverity.Warning);
         Configuration configuration = this.CreateLocalsettingsConfiguration();
         if (!commandLine.NoBuild && !configuration.GetBool("dottest.build.nobuild", false) && !this.IsFdaOrOnSave)
           this.BuildWebSites(existing, configuration, progress.Sub(10L));
-        this._container = SolutionsFactory.CreateFakeContainer((IEnumerable<string>) existing);
+        this._container = SolutionsFactory.CreateFakeContainer(existing);
         if (this._analyzer == null)
           this._analyzer = this.CreateAnalyzer(commandLine, config, console);
         this._analyzer.AnalyzeSolutionsContainer(this._container, progress.Sub(90L));

@@ -78,7 +78,7 @@ namespace Velvevio.Dottest.Tool.App
     private PresentationLayer _uiController;
     private DottestJavaProcess _javaProcess;
     private ShowsettingsContentMessageListener _showsettingsListener;
-    private static readonly ICollection<string> HiddenCqaSwitches = (ICollection<string>) new string[2]
+    private static readonly ICollection<string> HiddenCqaSwitches = new string[2]
     {
       "cqa",
       "settings"
@@ -126,7 +126,7 @@ namespace Velvevio.Dottest.Tool.App
 
     static DottestToolApp()
     {
-      AppDomain.CurrentDomain.UnhandledException += (UnhandledExceptionEventHandler) ((s, e) =>
+      AppDomain.CurrentDomain.UnhandledException += (s, e) =>
       {
         if (DottestToolApp._log != null)
         {
@@ -143,18 +143,18 @@ namespace Velvevio.Dottest.Tool.App
         }
         else
           Console.WriteLine(Messages.EXCEPTION_OCCURED_DURING_STARTUP);
-        DottestcliReturnCode.Instance.SetReturnCode(DottestcliReturnCodes.UnhandledException, (Action<string>) null);
+        DottestcliReturnCode.Instance.SetReturnCode(DottestcliReturnCodes.UnhandledException, null);
         Environment.Exit((int) DottestcliReturnCode.Instance.ReturnCode);
-      });
+      };
     }
 
     public static int Main(string[] args)
     {
       DottestToolApp dottestToolApp = new DottestToolApp();
       dottestToolApp.Initialize();
-      int num = dottestToolApp.Run((ICollection<string>) args);
+      int returnCode = dottestToolApp.Run(args);
       dottestToolApp.Close();
-      return num;
+      return returnCode;
     }
 
     public void Close()
@@ -167,14 +167,14 @@ namespace Velvevio.Dottest.Tool.App
       if (this._uiController != null)
       {
         this._uiController.Dispose();
-        this._uiController = (PresentationLayer) null;
+        this._uiController = null;
       }
       this.TearDownEnvironment();
     }
 
     public void FlushContext()
     {
-      TimeSpan timeout = TimeSpan.FromSeconds((double) RegistrySwitchesManager.GetRegistrySwitch("DotTest_Dtp", "RefreshContextRequestTimeoutSec", true, 300));
+      TimeSpan timeout = TimeSpan.FromSeconds(RegistrySwitchesManager.GetRegistrySwitch("DotTest_Dtp", "RefreshContextRequestTimeoutSec", true, 300));
       this._javaProcess.SendRequestWaitForResponse<ChangeContextMessage, ChangeContextMessage>(new ChangeContextMessage(), timeout);
     }
 
@@ -207,10 +207,10 @@ namespace Velvevio.Dottest.Tool.App
         {
           ILog log = DottestToolApp._log;
           if (log != null)
-            log.Error("Cannot set Console.OutputEncoding. The value " + env + " of VELVEVIO_CONSOLE_ENCODING is not valid", (Exception) ex);
+            log.Error("Cannot set Console.OutputEncoding. The value " + env + " of VELVEVIO_CONSOLE_ENCODING is not valid", ex);
         }
       }
-      return (Encoding) null;
+      return null;
     }
 
     protected virtual string GetEnv(string consoleEncodingEnvVarName)
@@ -223,10 +223,10 @@ namespace Velvevio.Dottest.Tool.App
       if (this._isEnvironmentInitialized)
         return;
       DottestToolApp._log.Info("Setting environment...");
-      string str = Path.Combine(DottestToolApp.GetDottestCliDir(), "bin\\dottest\\dotnet");
+      string engineDir = Path.Combine(DottestToolApp.GetDottestCliDir(), "bin\\dottest\\dotnet");
       try
       {
-        Environment.SetEnvironmentVariable("VELVEVIO_DOTTEST_ENGINE_DIR", str);
+        Environment.SetEnvironmentVariable("VELVEVIO_DOTTEST_ENGINE_DIR", engineDir);
       }
       catch (Exception ex)
       {
@@ -234,7 +234,7 @@ namespace Velvevio.Dottest.Tool.App
       }
       try
       {
-        Environment.SetEnvironmentVariable("VELVEVIO_DOTTEST_INSTALL_DIR", str);
+        Environment.SetEnvironmentVariable("VELVEVIO_DOTTEST_INSTALL_DIR", engineDir);
       }
       catch (Exception ex)
       {
@@ -247,7 +247,7 @@ namespace Velvevio.Dottest.Tool.App
       DottestToolApp._log?.Info("Tearing down environment...");
       try
       {
-        Environment.SetEnvironmentVariable("VELVEVIO_DOTTEST_ENGINE_DIR", (string) null);
+        Environment.SetEnvironmentVariable("VELVEVIO_DOTTEST_ENGINE_DIR", null);
       }
       catch (Exception ex)
       {
@@ -255,7 +255,7 @@ namespace Velvevio.Dottest.Tool.App
       }
       try
       {
-        Environment.SetEnvironmentVariable("VELVEVIO_DOTTEST_INSTALL_DIR", (string) null);
+        Environment.SetEnvironmentVariable("VELVEVIO_DOTTEST_INSTALL_DIR", null);
       }
       catch (Exception ex)
       {
@@ -265,10 +265,7 @@ namespace Velvevio.Dottest.Tool.App
 
     private static void PrintCopyright(ILeveledConsole console)
     {
-      string format = Messages.NAME_AND_COPYRIGHTS;
-      string longVersion = ToolVersionUtil.LongVersion;
-      int year = DateTime.Today.Year;
-      console.WriteLine("\r\n" + string.Format(format, (object) longVersion, (object) year) + "\r\n", MessageSeverity.Low);
+      console.WriteLine("\r\n" + string.Format(Messages.NAME_AND_COPYRIGHTS, ToolVersionUtil.LongVersion, DateTime.Today.Year) + "\r\n", MessageSeverity.Low);
     }
 
     private void EncodePass(ToolCommandLineInterface commandLine)
@@ -287,9 +284,9 @@ namespace Velvevio.Dottest.Tool.App
           if (!string.IsNullOrEmpty(encodePass))
           {
             EncodePassRequestMessage message = new EncodePassRequestMessage(encodePass);
-            EncodePassResponseMessage waitForResponse = this._javaProcess.SendRequestWaitForResponse<EncodePassRequestMessage, EncodePassResponseMessage>(message, new TimeSpan(0, 1, 0), rootProgress.Sub(1L));
-            if (waitForResponse != null)
-              console.WriteLine(Messages.ENCRYPTED_PASSWORD + " " + waitForResponse.getPassword());
+            EncodePassResponseMessage response = this._javaProcess.SendRequestWaitForResponse<EncodePassRequestMessage, EncodePassResponseMessage>(message, new TimeSpan(0, 1, 0), rootProgress.Sub(1L));
+            if (response != null)
+              console.WriteLine(Messages.ENCRYPTED_PASSWORD + " " + response.getPassword());
             else
               console.WriteLine(Messages.UNABLE_TO_ENCRYPT_PASS);
           }
@@ -313,9 +310,9 @@ namespace Velvevio.Dottest.Tool.App
 
     private void ShowAndLogCommandline(ToolCommandLineInterface commandLine, ILeveledConsole console)
     {
-      ToolCommandLineInterface commandLine1 = new CommandLineAnonymizer(this._javaProcess).AnonymizeSensitiveSettings(commandLine);
+      ToolCommandLineInterface anonymizedCommandLine = new CommandLineAnonymizer(this._javaProcess).AnonymizeSensitiveSettings(commandLine);
       ParagraphsBuilder builder = new ParagraphsBuilder();
-      commandLine1.GetValues().AppendCurrentInvocation(builder, this.IsFdaOrOnSave ? DottestToolApp.HiddenCqaSwitches : (ICollection<string>) null);
+      anonymizedCommandLine.GetValues().AppendCurrentInvocation(builder, this.IsFdaOrOnSave ? DottestToolApp.HiddenCqaSwitches : null);
       console.Write(builder.ToString());
       console.WriteLine(string.Empty);
     }
@@ -342,11 +339,11 @@ namespace Velvevio.Dottest.Tool.App
 
     private void ReportTelemetryData()
     {
-      IEnumerable<IDottestTelemetryEvent> andClearEvents = TelemetryCache.Instance.GetAndClearEvents();
-      if (!andClearEvents.Any<IDottestTelemetryEvent>())
+      IEnumerable<IDottestTelemetryEvent> events = TelemetryCache.Instance.GetAndClearEvents();
+      if (!events.Any<IDottestTelemetryEvent>())
         return;
       TelemetryReporter telemetryReporter = new TelemetryReporter(this._javaProcess);
-      foreach (IDottestTelemetryEvent dottestTelemetryEvent in andClearEvents)
+      foreach (IDottestTelemetryEvent dottestTelemetryEvent in events)
         telemetryReporter.ReportEvent(dottestTelemetryEvent);
     }
 
@@ -355,13 +352,13 @@ namespace Velvevio.Dottest.Tool.App
       string property = this._localSettings.getProperty("dottest.clear.environment", string.Empty);
       if (string.IsNullOrWhiteSpace(property))
         return;
-      foreach (string str1 in property.Split(','))
+      foreach (string entry in property.Split(','))
       {
-        string str2 = str1.Trim();
-        if (!string.IsNullOrEmpty(str2))
+        string variable = entry.Trim();
+        if (!string.IsNullOrEmpty(variable))
         {
-          DottestToolApp._log.Info("Removing " + str2 + " from environment");
-          Environment.SetEnvironmentVariable(str2, (string) null);
+          DottestToolApp._log.Info("Removing " + variable + " from environment");
+          Environment.SetEnvironmentVariable(variable, null);
         }
       }
     }
@@ -393,16 +390,16 @@ namespace Velvevio.Dottest.Tool.App
       if (coverableLines <= 0)
         return;
       int roundedPercent = UMath.roundedPercent(coveredLines, coverableLines);
-      console.WriteLine(string.Format(Messages.SUMMARY_COVERAGE, (object) coveredLines, (object) coverableLines, (object) roundedPercent));
+      console.WriteLine(string.Format(Messages.SUMMARY_COVERAGE, coveredLines, coverableLines, roundedPercent));
     }
 
     private void ToggleConsoleSeverity(ILeveledConsole console)
     {
       MessageSeverity messageSeverity = MessageSeverity.Normal;
-      string toLowerInvariant = this._localSettings.getProperty("console.verbosity.level");
-      if (!string.IsNullOrEmpty(toLowerInvariant))
+      string verbosityLevel = this._localSettings.getProperty("console.verbosity.level");
+      if (!string.IsNullOrEmpty(verbosityLevel))
       {
-        switch (toLowerInvariant.ToLowerInvariant().Trim())
+        switch (verbosityLevel.ToLowerInvariant().Trim())
         {
           case "low":
             messageSeverity = MessageSeverity.Low;
@@ -428,7 +425,7 @@ namespace Velvevio.Dottest.Tool.App
       try
       {
         InitializeReportsRequestMessage message = new InitializeReportsRequestMessage();
-        if (this._javaProcess.SendRequestWaitForResponse<InitializeReportsRequestMessage, InitializeReportsResponseMessage>(message, CommunicationTimeoutsResolver.ResolveTimeout((AbstractMessage) message, this._localSettings), progress.Sub(1L)) != null)
+        if (this._javaProcess.SendRequestWaitForResponse<InitializeReportsRequestMessage, InitializeReportsResponseMessage>(message, CommunicationTimeoutsResolver.ResolveTimeout(message, this._localSettings), progress.Sub(1L)) != null)
           return;
         DottestToolApp._log.Error("Failed to initialize java part.");
       }
@@ -442,11 +439,11 @@ namespace Velvevio.Dottest.Tool.App
     {
       DottestToolApp._log.Info("Initializing communicator console");
       CommunicatorConsoleMessageListener messageListener = new CommunicatorConsoleMessageListener(console);
-      this._javaProcess.Server.addMessageReceivedEventListener((java.lang.Class) typeof (ConsoleWriteMessage), (ICommunicatorMessageListener) messageListener);
-      this._javaProcess.Server.addMessageReceivedEventListener((java.lang.Class) typeof (ConsoleWriteLnMessage), (ICommunicatorMessageListener) messageListener);
-      this._javaProcess.Server.addMessageReceivedEventListener((java.lang.Class) typeof (ProgressMessageMessage), (ICommunicatorMessageListener) messageListener);
+      this._javaProcess.Server.addMessageReceivedEventListener(typeof (ConsoleWriteMessage), messageListener);
+      this._javaProcess.Server.addMessageReceivedEventListener(typeof (ConsoleWriteLnMessage), messageListener);
+      this._javaProcess.Server.addMessageReceivedEventListener(typeof (ProgressMessageMessage), messageListener);
       this._showsettingsListener = new ShowsettingsContentMessageListener();
-      this._javaProcess.Server.addMessageReceivedEventListener((java.lang.Class) typeof (ShowsettingsContentMessage), (ICommunicatorMessageListener) this._showsettingsListener);
+      this._javaProcess.Server.addMessageReceivedEventListener(typeof (ShowsettingsContentMessage), this._showsettingsListener);
     }
 
     private void RunTestConfigurations(
@@ -457,11 +454,11 @@ namespace Velvevio.Dottest.Tool.App
       ILeveledConsole console,
       IProgress progress)
     {
-      progress.BeginTask((long) testConfigurations.Count);
+      progress.BeginTask(testConfigurations.Count);
       try
       {
         this._javaProcess.SendRequestAsync<AnalysisStartedMessage>(new AnalysisStartedMessage());
-        foreach (TestConfigurationMessagePart testConfiguration in (IEnumerable<TestConfigurationMessagePart>) testConfigurations)
+        foreach (TestConfigurationMessagePart testConfiguration in testConfigurations)
         {
           if (!ConfigurationProblemChecker.CheckForProblems(testConfiguration, this._javaProcess, console))
             this.RunTestConfiguration(testConfiguration, additionalRules, teamRules, commandLine, console, progress.Sub(1L));
@@ -526,7 +523,7 @@ namespace Velvevio.Dottest.Tool.App
       string str = string.Join(", ", forProviderId.ToArray<string>());
       if (string.IsNullOrEmpty(str))
         return;
-      problemReporter.ReportGenericProblemWarn("LPT", string.Format(Messages.NO_LICENSE_FOR_FEATURE_WITH_RULES, (object) feature), new[] { str });
+      problemReporter.ReportGenericProblemWarn("LPT", string.Format(Messages.NO_LICENSE_FOR_FEATURE_WITH_RULES, feature), new[] { str });
     }
 
     private Set<string> GetRulesByProviderId(
@@ -558,12 +555,12 @@ namespace Velvevio.Dottest.Tool.App
       if (this._toolRulesTestConfig != null)
         return this._toolRulesTestConfig;
       ToolRulesTestConfig toolRulesTestConfig = new ToolRulesTestConfig(testConfiguration, additionalRules, teamRules);
-      IRulesTestConfig testConfig = (IRulesTestConfig) toolRulesTestConfig;
+      IRulesTestConfig testConfig = toolRulesTestConfig;
       MappingResponseMessage mappings = this.GetMappings();
       if (mappings != null && mappings.isCompletedSuccessfully())
       {
         if (mappings.isMappingActive())
-          testConfig = (IRulesTestConfig) new MappedToolRulesTestConfig(toolRulesTestConfig, this.ToDictionary(mappings.getClonedRules()), this.ToDictionary(mappings.getMappedRules()));
+          testConfig = new MappedToolRulesTestConfig(toolRulesTestConfig, this.ToDictionary(mappings.getClonedRules()), this.ToDictionary(mappings.getMappedRules()));
       }
       else
         DottestToolApp._log.Error("Cannot get mapped rules from java process! See java.osgi.log for more details.");
@@ -588,25 +585,21 @@ namespace Velvevio.Dottest.Tool.App
           {
             if (!dictionary.ContainsKey(key))
             {
-              string str = stringPair.getValue();
-              dictionary.Add(key, str);
+              dictionary.Add(key, stringPair.getValue());
             }
           }
         }
       }
-      return (IDictionary<string, string>) dictionary;
+      return dictionary;
     }
 
     internal IList<string> ToList(java.util.List list)
     {
-      List<string> list1 = new List<string>();
+      List<string> strings = new List<string>();
       java.util.Iterator iterator = list.iterator();
       while (iterator.hasNext())
-      {
-        string str = (string) iterator.next();
-        list1.Add(str);
-      }
-      return (IList<string>) list1;
+        strings.Add((string) iterator.next());
+      return strings;
     }
 
     private MappingResponseMessage GetMappings()
@@ -626,7 +619,7 @@ namespace Velvevio.Dottest.Tool.App
       this.InitializeLocalsettings(this._commandLine, console, progress.Sub(1L));
       try
       {
-        TimeSpan timeout = TimeSpan.FromSeconds((double) RegistrySwitchesManager.GetRegistrySwitch("DotTest_Dtp", "RefreshRulesRequestTimeoutSec", true, 300));
+        TimeSpan timeout = TimeSpan.FromSeconds(RegistrySwitchesManager.GetRegistrySwitch("DotTest_Dtp", "RefreshRulesRequestTimeoutSec", true, 300));
         MachineIdResponseMessage responseMessage = this._javaProcess.SendRequestWaitForResponse<MachineIdRequestMessage, MachineIdResponseMessage>(new MachineIdRequestMessage(), timeout, progress.Sub(1L));
         return responseMessage.getMachineId() + " (" + responseMessage.getEnv() + ")";
       }
@@ -643,19 +636,19 @@ namespace Velvevio.Dottest.Tool.App
       progress.BeginTask(Messages.SETUP_REFRESHING_RULES, 2L);
       try
       {
-        TimeSpan timeout = TimeSpan.FromSeconds((double) RegistrySwitchesManager.GetRegistrySwitch("DotTest_Dtp", "RefreshRulesRequestTimeoutSec", true, 300));
+        TimeSpan timeout = TimeSpan.FromSeconds(RegistrySwitchesManager.GetRegistrySwitch("DotTest_Dtp", "RefreshRulesRequestTimeoutSec", true, 300));
         RefreshRulesResponseMessage responseMessage = this._javaProcess.SendRequestWaitForResponse<RefreshRulesRequestMessage, RefreshRulesResponseMessage>(new RefreshRulesRequestMessage(), timeout, progress.Sub(1L));
         if (responseMessage != null)
         {
-          IEnumerable<UserRuleDescription> first = ((object[]) responseMessage.getUserSecondaryRules().toArray()).Cast<UserRuleDescription>();
-          IEnumerable<UserRuleDescription> second = ((object[]) responseMessage.getUserPrimaryRules().toArray()).Cast<UserRuleDescription>();
-          IEnumerable<TeamRuleDescription> teamRules1 = ((object[]) responseMessage.getTeamRules().toArray()).Cast<TeamRuleDescription>();
-          IEnumerable<IRule> userRules = this.ProcessRules<UserRuleDescription>(first, second);
-          IEnumerable<IRule> teamRules2 = this.ProcessRules<TeamRuleDescription>(teamRules1);
-          return new DottestToolApp.RuleSets(userRules, teamRules2);
+          IEnumerable<UserRuleDescription> userSecondaryRules = responseMessage.getUserSecondaryRules().toArray().Cast<UserRuleDescription>();
+          IEnumerable<UserRuleDescription> userPrimaryRules = responseMessage.getUserPrimaryRules().toArray().Cast<UserRuleDescription>();
+          IEnumerable<TeamRuleDescription> teamRuleDescriptions = responseMessage.getTeamRules().toArray().Cast<TeamRuleDescription>();
+          IEnumerable<IRule> userRules = this.ProcessRules<UserRuleDescription>(userSecondaryRules, userPrimaryRules);
+          IEnumerable<IRule> teamRules = this.ProcessRules<TeamRuleDescription>(teamRuleDescriptions);
+          return new DottestToolApp.RuleSets(userRules, teamRules);
         }
         new SetupProblemReporter(this._javaProcess).ReportGenericProblemWarn(GenericProblemMessage.TestingUnitInitializationProblemType, Messages.DTP_NOT_REFRESHED, null);
-        return new DottestToolApp.RuleSets((IEnumerable<IRule>) new List<IRule>(), (IEnumerable<IRule>) new List<IRule>());
+        return new DottestToolApp.RuleSets(new List<IRule>(), new List<IRule>());
       }
       finally
       {
@@ -665,12 +658,12 @@ namespace Velvevio.Dottest.Tool.App
 
     private string GetDefaultUserRulesDirLocation()
     {
-      string str = string.Empty;
+      string userRulesDir = string.Empty;
       try
       {
-        str = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
-        if (!string.IsNullOrEmpty(str))
-          str = Path.Combine(str, "Velvevio\\dotTEST\\rules");
+        userRulesDir = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+        if (!string.IsNullOrEmpty(userRulesDir))
+          userRulesDir = Path.Combine(userRulesDir, "Velvevio\\dotTEST\\rules");
       }
       catch (PlatformNotSupportedException ex)
       {
@@ -678,10 +671,10 @@ namespace Velvevio.Dottest.Tool.App
       }
       finally
       {
-        if (string.IsNullOrEmpty(str))
-          str = Path.Combine(DottestToolApp.GetDottestCliDir(), "rules\\user");
+        if (string.IsNullOrEmpty(userRulesDir))
+          userRulesDir = Path.Combine(DottestToolApp.GetDottestCliDir(), "rules\\user");
       }
-      return str;
+      return userRulesDir;
     }
 
     private java.util.Properties InitializeLocalsettings(
@@ -695,28 +688,28 @@ namespace Velvevio.Dottest.Tool.App
         this.sendLocalsettingsValidationRules();
         IToolCommandLineInterface commandLineInterface = ToolCommandLineInterfaceWrapper.Create(commandLine);
         LocalSettingsRequestMessage message = new LocalSettingsRequestMessage();
-        string path1 = Path.Combine(DottestToolApp.GetDottestCliDir(), "etc");
-        string path2 = Path.Combine(path1, "dottestcli.properties");
-        if (File.Exists(path2))
+        string etcDir = Path.Combine(DottestToolApp.GetDottestCliDir(), "etc");
+        string defaultPropertiesFile = Path.Combine(etcDir, "dottestcli.properties");
+        if (File.Exists(defaultPropertiesFile))
         {
-          if (!message.getLocalSettingsFiles().add((object) path2))
+          if (!message.getLocalSettingsFiles().add(defaultPropertiesFile))
             DottestToolApp._log.Error("Unable to add dottestcli.properties to settings list. Some properties may not be applied.");
         }
         else
-          DottestToolApp._log.Warn("Default properties file is missing: " + path2);
-        string path3 = Path.Combine(DottestToolApp.GetDottestCliDir(), "dottestcli.properties");
-        if (File.Exists(path3))
+          DottestToolApp._log.Warn("Default properties file is missing: " + defaultPropertiesFile);
+        string installPropertiesFile = Path.Combine(DottestToolApp.GetDottestCliDir(), "dottestcli.properties");
+        if (File.Exists(installPropertiesFile))
         {
-          if (!message.getLocalSettingsFiles().add((object) path3))
+          if (!message.getLocalSettingsFiles().add(installPropertiesFile))
             DottestToolApp._log.Error("Unable to add users's dottestcli.properties to settings list. Some properties may not be applied.");
         }
         else
-          DottestToolApp._log.Warn("Default properties file is missing: " + path3);
+          DottestToolApp._log.Warn("Default properties file is missing: " + installPropertiesFile);
         try
         {
-          string path4 = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "dottestcli.properties");
-          if (File.Exists(path4) && !message.getLocalSettingsFiles().add((object) path4))
-            DottestToolApp._log.Error("Unable to add users's " + path4 + " to settings list. Some properties may not be applied.");
+          string userPropertiesFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "dottestcli.properties");
+          if (File.Exists(userPropertiesFile) && !message.getLocalSettingsFiles().add(userPropertiesFile))
+            DottestToolApp._log.Error("Unable to add users's " + userPropertiesFile + " to settings list. Some properties may not be applied.");
         }
         catch (Exception ex)
         {
@@ -724,21 +717,21 @@ namespace Velvevio.Dottest.Tool.App
         }
         try
         {
-          string path5 = Path.Combine(Directory.GetCurrentDirectory(), "dottestcli.properties");
-          if (File.Exists(path5) && !message.getLocalSettingsFiles().add((object) path5))
-            DottestToolApp._log.Error("Unable to add properties from current process working directory (" + path5 + ") to settings list. Some properties may not be applied.");
+          string workingDirPropertiesFile = Path.Combine(Directory.GetCurrentDirectory(), "dottestcli.properties");
+          if (File.Exists(workingDirPropertiesFile) && !message.getLocalSettingsFiles().add(workingDirPropertiesFile))
+            DottestToolApp._log.Error("Unable to add properties from current process working directory (" + workingDirPropertiesFile + ") to settings list. Some properties may not be applied.");
         }
         catch (Exception ex)
         {
           DottestToolApp._log.Error("Unable to access working directory.", ex);
         }
-        message.getCommandLineSettings().add((object) new StringPair("dottest.default.rule.dir.user", this.GetDefaultUserRulesDirLocation()));
+        message.getCommandLineSettings().add(new StringPair("dottest.default.rule.dir.user", this.GetDefaultUserRulesDirLocation()));
         foreach (string commandLineSetting in commandLineInterface.Settings)
         {
           if (File.Exists(commandLineSetting))
-            message.getLocalSettingsFiles().add((object) commandLineSetting);
+            message.getLocalSettingsFiles().add(commandLineSetting);
           else
-            new SetupProblemReporter(this._javaProcess).ReportGenericProblemWarn(GenericProblemMessage.TestingUnitInitializationProblemType, string.Format(Messages.LOCALSETTINGS_FILE_NOT_EXIST, (object) commandLineSetting), null);
+            new SetupProblemReporter(this._javaProcess).ReportGenericProblemWarn(GenericProblemMessage.TestingUnitInitializationProblemType, string.Format(Messages.LOCALSETTINGS_FILE_NOT_EXIST, commandLineSetting), null);
         }
         foreach (string property in commandLineInterface.Properties)
         {
@@ -747,34 +740,34 @@ namespace Velvevio.Dottest.Tool.App
             '='
           }, 2);
           if (strArray.Length == 2)
-            message.getCommandLineProperties().add((object) new StringPair(strArray[0], strArray[1]));
+            message.getCommandLineProperties().add(new StringPair(strArray[0], strArray[1]));
         }
         if (commandLineInterface.Report != null)
-          message.getCommandLineSettings().add((object) new StringPair("report.location", commandLineInterface.Report));
-        message.getCommandLineSettings().add((object) new StringPair("dottest.run.folder", Environment.CurrentDirectory));
+          message.getCommandLineSettings().add(new StringPair("report.location", commandLineInterface.Report));
+        message.getCommandLineSettings().add(new StringPair("dottest.run.folder", Environment.CurrentDirectory));
         if (commandLineInterface.VisualStudioVersion != null)
-          message.getCommandLineSettings().add((object) new StringPair("dottest.visualstudio.version", commandLine.VisualStudioVersion));
+          message.getCommandLineSettings().add(new StringPair("dottest.visualstudio.version", commandLine.VisualStudioVersion));
         if (commandLineInterface.Publish)
-          message.getCommandLineSettings().add((object) new StringPair("report.dtp.publish", "true"));
+          message.getCommandLineSettings().add(new StringPair("report.dtp.publish", "true"));
         if (commandLineInterface.ShowSettings)
-          message.getCommandLineSettings().add((object) new StringPair("dottest.showsettings", "true"));
+          message.getCommandLineSettings().add(new StringPair("dottest.showsettings", "true"));
         if (commandLineInterface.SchemaId == "Coverage")
-          message.getCommandLineSettings().add((object) new StringPair("runtime.mode", "coverage"));
+          message.getCommandLineSettings().add(new StringPair("runtime.mode", "coverage"));
         DottestToolApp.ComputeRulesProviders(message);
         DateTime now = DateTime.Now;
         for (int index = 0; index < message.getLocalSettingsFiles().size(); ++index)
           DottestToolApp._log.Info("Using local-settings file: " + message.getLocalSettingsFiles().get(index)?.ToString());
-        LocalSettingsResponseMessage waitForResponse = this._javaProcess.SendRequestWaitForResponse<LocalSettingsRequestMessage, LocalSettingsResponseMessage>(message, TimeSpan.FromSeconds((double) RegistrySwitchesManager.GetRegistrySwitch("DotTest_Dtp", "LocalSettingsRequestTimeoutSec", true, 300)), progress.Sub(1L));
+        LocalSettingsResponseMessage response = this._javaProcess.SendRequestWaitForResponse<LocalSettingsRequestMessage, LocalSettingsResponseMessage>(message, TimeSpan.FromSeconds(RegistrySwitchesManager.GetRegistrySwitch("DotTest_Dtp", "LocalSettingsRequestTimeoutSec", true, 300)), progress.Sub(1L));
         java.util.Properties properties = new java.util.Properties();
-        if (waitForResponse != null)
+        if (response != null)
         {
           DottestToolApp._log.Info("Received local settings response within: " + (DateTime.Now - now).ToString());
-          byte[] localSettings = waitForResponse.getLocalSettings();
+          byte[] localSettings = response.getLocalSettings();
           if (localSettings != null)
           {
             using (java.io.ByteArrayInputStream inputStream = new java.io.ByteArrayInputStream(localSettings))
             {
-              properties.load((java.io.InputStream) inputStream);
+              properties.load(inputStream);
               DottestToolApp.LoadPropertiesToDotTestSettingsContext(properties);
             }
           }
@@ -789,40 +782,40 @@ namespace Velvevio.Dottest.Tool.App
         this.RegisterMSBuild(properties);
         if (properties.getProperty("techsupport.enabled", "false").Equals("true", StringComparison.OrdinalIgnoreCase) && (int) VelvevioTestLogLevelFilter.Instance.Level > 0)
         {
-          DottestToolApp._log.Info(string.Format("Elevating logging level to: {0} due to enabled technical support package creation.", (object) LogLevel.Debug));
+          DottestToolApp._log.Info(string.Format("Elevating logging level to: {0} due to enabled technical support package creation.", LogLevel.Debug));
           VelvevioTestLogLevelFilter.Instance.ChangeLogLevel(LogLevel.Debug);
         }
         if (commandLineInterface.SchemaId != "MachineId")
         {
           if (commandLineInterface.Includes != null && commandLineInterface.Includes.Count > 0)
           {
-            StringBuilder stringBuilder1 = new StringBuilder();
+            StringBuilder includes = new StringBuilder();
             foreach (string include in commandLineInterface.Includes)
             {
-              stringBuilder1.Append(include);
-              stringBuilder1.Append(';');
+              includes.Append(include);
+              includes.Append(';');
             }
             string store = properties.getProperty("scope.resource.include");
             if (!string.IsNullOrEmpty(store))
-              store = stringBuilder1?.ToString() + store;
+              store = includes.ToString() + store;
             else
-              store = stringBuilder1.ToString();
+              store = includes.ToString();
             properties.setProperty("scope.resource.include", store);
             DotTestSettingsContext.Context.AddSetting("scope.resource.include", store, true);
           }
           if (commandLineInterface.Excludes != null && commandLineInterface.Excludes.Count > 0)
           {
-            StringBuilder stringBuilder2 = new StringBuilder();
+            StringBuilder excludes = new StringBuilder();
             foreach (string exclude in commandLineInterface.Excludes)
             {
-              stringBuilder2.Append(exclude);
-              stringBuilder2.Append(';');
+              excludes.Append(exclude);
+              excludes.Append(';');
             }
             string store = properties.getProperty("scope.resource.exclude");
             if (!string.IsNullOrEmpty(store))
-              store = stringBuilder2?.ToString() + store;
+              store = excludes.ToString() + store;
             else
-              store = stringBuilder2.ToString();
+              store = excludes.ToString();
             DottestToolApp._log.Debug("Setting property scope.resource.exclude " + store);
             properties.setProperty("scope.resource.exclude", store);
             DotTestSettingsContext.Context.AddSetting("scope.resource.exclude", store, true);
@@ -846,18 +839,17 @@ namespace Velvevio.Dottest.Tool.App
       while (enumeration.hasMoreElements())
       {
         string key = (string) enumeration.nextElement();
-        string str = properties.getProperty(key);
-        DotTestSettingsContext.Context.AddSetting(key, str, false);
+        DotTestSettingsContext.Context.AddSetting(key, properties.getProperty(key), false);
       }
     }
 
     private void RegisterMSBuild(java.util.Properties properties)
     {
-      string property1 = properties.getProperty("dottest.visualstudio.version");
-      string property2 = properties.getProperty("dottest.msbuild.regdir");
+      string visualStudioVersion = properties.getProperty("dottest.visualstudio.version");
+      string msbuildRegDir = properties.getProperty("dottest.msbuild.regdir");
       IDictionary<string, string> customDevenvPaths = this.GetCustomDevenvPaths(properties);
       DottestToolApp._log.Debug("Registering MSBuildLocator ...");
-      RegisterMSBuildAssemblies.RegisterMSBuild(property1, property2, customDevenvPaths);
+      RegisterMSBuildAssemblies.RegisterMSBuild(visualStudioVersion, msbuildRegDir, customDevenvPaths);
       DottestToolApp._log.Debug("MSBuildLocator registered.");
       string setting = DotTestSettingsContext.Context["dottest.msbuild.regdir"];
       if (string.IsNullOrEmpty(setting))
@@ -881,13 +873,13 @@ namespace Velvevio.Dottest.Tool.App
       AddDevenvPathIfPresent("dottest.devenv.2017.path");
       AddDevenvPathIfPresent("dottest.devenv.2019.path");
       AddDevenvPathIfPresent("dottest.devenv.2022.path");
-      return (IDictionary<string, string>) customDevenvPaths;
+      return customDevenvPaths;
     }
 
     private void sendLocalsettingsValidationRules()
     {
       LocalSettingsValidatorMessage message = new LocalSettingsValidatorMessage();
-      message.setProperties((java.util.Map) new java.util.HashMap());
+      message.setProperties(new java.util.HashMap());
       try
       {
         this.ParseSettingsDefinitionFile(message);
@@ -905,38 +897,37 @@ namespace Velvevio.Dottest.Tool.App
       {
         while (!streamReader.EndOfStream)
         {
-          bool flag = false;
-          string str1 = streamReader.ReadLine().Trim();
-          string str2 = str1;
-          if (!string.IsNullOrEmpty(str2) && !str2.StartsWith("#") && str2.Contains("="))
+          bool invalidFormat = false;
+          string line = streamReader.ReadLine().Trim();
+          if (!string.IsNullOrEmpty(line) && !line.StartsWith("#") && line.Contains("="))
           {
-            string[] strArray = str2.Split('=');
+            string[] strArray = line.Split('=');
             if (strArray.Length == 2)
               message.AddRule(strArray[0], strArray[1]);
             else
-              flag = true;
+              invalidFormat = true;
           }
           else
-            flag = true;
-          if (flag)
-            DottestToolApp._log.Warn("Setting invalid format: " + str1);
+            invalidFormat = true;
+          if (invalidFormat)
+            DottestToolApp._log.Warn("Setting invalid format: " + line);
         }
       }
     }
 
     private IEnumerable<IRule> ProcessRules<T>(params IEnumerable<T>[] ruleSets) where T : AbstractRuleDescription
     {
-      IDictionary<string, IRule> sourceMap = (IDictionary<string, IRule>) new Dictionary<string, IRule>();
+      IDictionary<string, IRule> sourceMap = new Dictionary<string, IRule>();
       foreach (IEnumerable<T> ruleSet in ruleSets)
       {
-        foreach (T obj in ruleSet)
+        foreach (T rule in ruleSet)
         {
-          if (typeof (TeamRuleDescription).Equals((object) obj.GetType()))
-            sourceMap[obj.getId()] = (IRule) new TeamRuleWizardRule(obj.getId(), obj.getPath(), obj.getKind());
-          else if (typeof (UserRuleDescription).Equals((object) obj.GetType()))
-            sourceMap[obj.getId()] = (IRule) new UserRuleWizardRule(obj.getId(), obj.getPath(), obj.getKind());
+          if (typeof (TeamRuleDescription).Equals(rule.GetType()))
+            sourceMap[rule.getId()] = new TeamRuleWizardRule(rule.getId(), rule.getPath(), rule.getKind());
+          else if (typeof (UserRuleDescription).Equals(rule.GetType()))
+            sourceMap[rule.getId()] = new UserRuleWizardRule(rule.getId(), rule.getPath(), rule.getKind());
           else
-            DottestToolApp._log.Error("Unknown rule: " + obj.getId() + " of type: " + obj.GetType()?.ToString() + ". It will be skipped during analysis.");
+            DottestToolApp._log.Error("Unknown rule: " + rule.getId() + " of type: " + rule.GetType()?.ToString() + ". It will be skipped during analysis.");
         }
       }
       return sourceMap.Values;
@@ -946,18 +937,18 @@ namespace Velvevio.Dottest.Tool.App
       ToolCommandLineInterface commandLine,
       java.util.Properties properties)
     {
-      string s = properties.getProperty("dottest.build.output_full_path");
-      if (!string.IsNullOrEmpty(s) && !string.IsNullOrEmpty(s.Trim()))
+      string outputFullPath = properties.getProperty("dottest.build.output_full_path");
+      if (!string.IsNullOrEmpty(outputFullPath) && !string.IsNullOrEmpty(outputFullPath.Trim()))
         return;
-      string str = string.IsNullOrEmpty(commandLine.Report) ? Path.GetTempFileName() : Path.Combine(commandLine.Report, "dottestcli_build.log");
-      properties.setProperty("dottest.build.output_full_path", str);
+      string buildLogPath = string.IsNullOrEmpty(commandLine.Report) ? Path.GetTempFileName() : Path.Combine(commandLine.Report, "dottestcli_build.log");
+      properties.setProperty("dottest.build.output_full_path", buildLogPath);
     }
 
     private static void ComputeRulesProviders(LocalSettingsRequestMessage request)
     {
       java.util.List commandLineSettings = request.getCommandLineSettings();
       foreach (RuleProvidersSettingsUtil.KeyValue setting in new RuleProvidersSettingsUtil(DottestToolApp.GetDottestCliDir()).GetSettings())
-        commandLineSettings.add((object) new StringPair(setting.Key, setting.Value));
+        commandLineSettings.add(new StringPair(setting.Key, setting.Value));
     }
 
     public static string GetDottestCliDir()
@@ -989,7 +980,7 @@ namespace Velvevio.Dottest.Tool.App
       ILeveledConsole console,
       out IDictionary<string, Set<string>> providerToRulesMap)
     {
-      providerToRulesMap = (IDictionary<string, Set<string>>) null;
+      providerToRulesMap = null;
       progress.BeginTask(Messages.SETUP_CHECKING_TEST_CONFIG, 2L);
       try
       {
@@ -1000,7 +991,7 @@ namespace Velvevio.Dottest.Tool.App
           DottestToolApp._log.Error("Configuration name provided is empty!");
           console.Error(Messages.EMPTY_CONFIG_PROVIDED);
           console.WriteLine(string.Empty);
-          return (IList<TestConfigurationMessagePart>) new List<TestConfigurationMessagePart>();
+          return new List<TestConfigurationMessagePart>();
         }
         if (resolvedConfiguration == null)
         {
@@ -1009,9 +1000,9 @@ namespace Velvevio.Dottest.Tool.App
           {
             console.WriteLine(string.Empty);
             DottestToolApp._log.Error("Empty configuration name specified in settings!");
-            console.Error(string.Format(Messages.EMPTY_CONFIG_PROVIDED_BY_SETTINGS, (object) "dottest.configuration"));
+            console.Error(string.Format(Messages.EMPTY_CONFIG_PROVIDED_BY_SETTINGS, "dottest.configuration"));
             console.WriteLine(string.Empty);
-            return (IList<TestConfigurationMessagePart>) new List<TestConfigurationMessagePart>();
+            return new List<TestConfigurationMessagePart>();
           }
           if (resolvedConfiguration == null)
           {
@@ -1019,14 +1010,14 @@ namespace Velvevio.Dottest.Tool.App
             DottestToolApp._log.Error("No test configuration has been specified");
             console.Error(Messages.CONFIGURATION_NOT_SPECIFIED);
             console.WriteLine(string.Empty);
-            return (IList<TestConfigurationMessagePart>) new List<TestConfigurationMessagePart>();
+            return new List<TestConfigurationMessagePart>();
           }
-          console.Info(string.Format(Messages.USING_DEFAULT_CONFIG, (object) resolvedConfiguration), MessageSeverity.Low);
+          console.Info(string.Format(Messages.USING_DEFAULT_CONFIG, resolvedConfiguration), MessageSeverity.Low);
         }
-        bool flag = false;
+        bool builtinPrefixAdded = false;
         if (!File.Exists(resolvedConfiguration) && !resolvedConfiguration.Contains("://"))
         {
-          flag = true;
+          builtinPrefixAdded = true;
           resolvedConfiguration = "builtin://" + resolvedConfiguration;
         }
         DottestToolApp._log.Info("   " + resolvedConfiguration);
@@ -1037,9 +1028,9 @@ namespace Velvevio.Dottest.Tool.App
         message.setBuiltinConfigsDir(path);
         java.util.List userConfigsDir = message.getUserConfigsDir();
         this.SetUpUserConfigsDirectories(userConfigsDir);
-        message.getConfigurationUrls().add((object) resolvedConfiguration);
+        message.getConfigurationUrls().add(resolvedConfiguration);
         DateTime now = DateTime.Now;
-        TimeSpan timeout = CommunicationTimeoutsResolver.ResolveTimeout((AbstractMessage) message, this._localSettings);
+        TimeSpan timeout = CommunicationTimeoutsResolver.ResolveTimeout(message, this._localSettings);
         TestConfigurationsResponseMessage responseMessage = this._javaProcess.SendRequestWaitForResponse<TestConfigurationsRequestMessage, TestConfigurationsResponseMessage>(message, timeout, progress.Sub(1L));
         if (responseMessage != null)
         {
@@ -1055,25 +1046,25 @@ namespace Velvevio.Dottest.Tool.App
           if (responseMessage.getAllAvailableConfigurations().size() > 0)
           {
             console.Info(Messages.AVAILABLE_CONFIG_NAMES, MessageSeverity.Normal);
-            foreach (string str in ((object[]) responseMessage.getAllAvailableConfigurations().toArray()).Cast<string>().OrderBy<string, string>((Func<string, string>) (x => x)))
-              console.Info(str, MessageSeverity.Normal);
+            foreach (string configurationName in responseMessage.getAllAvailableConfigurations().toArray().Cast<string>().OrderBy<string, string>(x => x))
+              console.Info(configurationName, MessageSeverity.Normal);
             console.WriteLine(string.Empty);
             DottestToolApp._log.Error("Specified test configuration does not exist!");
-            if (flag)
+            if (builtinPrefixAdded)
               resolvedConfiguration = resolvedConfiguration.Replace("builtin://", string.Empty);
-            console.Error(string.Format(Messages.TEST_CONFIGURATION_DOES_NOT_EXISTS, (object) resolvedConfiguration));
+            console.Error(string.Format(Messages.TEST_CONFIGURATION_DOES_NOT_EXISTS, resolvedConfiguration));
             console.WriteLine(string.Empty);
-            return (IList<TestConfigurationMessagePart>) new List<TestConfigurationMessagePart>();
+            return new List<TestConfigurationMessagePart>();
           }
           java.util.List configurations = responseMessage.getConfigurations();
-          configMessageList.AddRange((IEnumerable<TestConfigurationMessagePart>) IterableUtil.Adapt<TestConfigurationMessagePart>((java.lang.Iterable) configurations));
+          configMessageList.AddRange(IterableUtil.Adapt<TestConfigurationMessagePart>(configurations));
           if (!configMessageList.Any<TestConfigurationMessagePart>())
           {
             console.WriteLine(string.Empty);
             DottestToolApp._log.Error("Cannot initialize test configuration!");
             console.Error(Messages.ERROR_DURING_TEST_CONFIGURATION_INIT);
             console.WriteLine(string.Empty);
-            return (IList<TestConfigurationMessagePart>) configMessageList;
+            return configMessageList;
           }
           if (cqa)
           {
@@ -1089,16 +1080,13 @@ namespace Velvevio.Dottest.Tool.App
         }
         else
         {
-          ILog log = DottestToolApp._log;
-          TimeSpan timeSpan = timeout;
-          string str = "Failed to received test configurations response. Cannot obtain Test Configurations withing timeout: " + timeSpan.ToString() + " sec.";
-          log.Error(str);
+          DottestToolApp._log.Error("Failed to received test configurations response. Cannot obtain Test Configurations withing timeout: " + timeout.ToString() + " sec.");
           DottestToolApp._log.Error("Cannot run analysis");
           console.WriteLine(string.Empty);
           console.Error(Messages.PROBLEM_DURING_TEST_CONFIGURATION_INITIALIZATION);
           console.WriteLine(string.Empty);
         }
-        return (IList<TestConfigurationMessagePart>) configMessageList;
+        return configMessageList;
       }
       finally
       {
@@ -1109,14 +1097,14 @@ namespace Velvevio.Dottest.Tool.App
     private IDictionary<string, Set<string>> GetProviderToRules(java.util.Map map)
     {
       Dictionary<string, Set<string>> providerToRules = new Dictionary<string, Set<string>>();
-      foreach (string key in (IEnumerable<string>) IterableUtil.Adapt<string>((java.lang.Iterable) map.keySet()))
+      foreach (string key in IterableUtil.Adapt<string>(map.keySet()))
       {
-        string index = (string) map.get((object) key);
-        if (!providerToRules.ContainsKey(index))
-          providerToRules[index] = new Set<string>();
-        providerToRules[index].Add(key);
+        string providerId = (string) map.get(key);
+        if (!providerToRules.ContainsKey(providerId))
+          providerToRules[providerId] = new Set<string>();
+        providerToRules[providerId].Add(key);
       }
-      return (IDictionary<string, Set<string>>) providerToRules;
+      return providerToRules;
     }
 
     private List<TestConfigurationMessagePart> FilterTestConfigurationsForCqa(
@@ -1129,17 +1117,17 @@ namespace Velvevio.Dottest.Tool.App
         DottestToolApp._log.Error("Cannot get rule IDs and mappings from java process! See java.osgi.log for more details. Can not recognize rule IDs in test configuration.");
         return list;
       }
-      IDictionary<string, string> dictionary1 = this.ToDictionary(mappings.getClonedRules());
-      IDictionary<string, string> dictionary2 = this.ToDictionary(mappings.getMappedRules());
-      CqaTestConfigurationCheckerUtil configurationCheckerUtil = new CqaTestConfigurationCheckerUtil(new HashSet<string>((IEnumerable<string>) this.ToList(mappings.getRuleIds())), dictionary1, dictionary2, DottestToolApp.GetDottestCliDir());
+      IDictionary<string, string> clonedRules = this.ToDictionary(mappings.getClonedRules());
+      IDictionary<string, string> mappedRules = this.ToDictionary(mappings.getMappedRules());
+      CqaTestConfigurationCheckerUtil configurationCheckerUtil = new CqaTestConfigurationCheckerUtil(new HashSet<string>(this.ToList(mappings.getRuleIds())), clonedRules, mappedRules, DottestToolApp.GetDottestCliDir());
       foreach (TestConfigurationMessagePart testConfigMessagePart in list)
       {
         java.util.Properties properties = testConfigMessagePart.getProperties();
         Configuration config = new Configuration(testConfigMessagePart.getProperties());
         foreach (string keyIfCurrentlyUsed in configurationCheckerUtil.GetEnabledUnsupportedPropertyKeys(config))
         {
-          DottestToolApp._log.Info(string.Format("Following enabled property is not supported in CQA mode, will not be used: {0}={1}", (object) keyIfCurrentlyUsed, (object) config.GetString(keyIfCurrentlyUsed)));
-          properties.remove((object) keyIfCurrentlyUsed);
+          DottestToolApp._log.Info(string.Format("Following enabled property is not supported in CQA mode, will not be used: {0}={1}", keyIfCurrentlyUsed, config.GetString(keyIfCurrentlyUsed)));
+          properties.remove(keyIfCurrentlyUsed);
         }
         testConfigMessagePart.setProperties(properties);
       }
@@ -1157,18 +1145,18 @@ namespace Velvevio.Dottest.Tool.App
         DottestToolApp._log.Error("Cannot get rule IDs and mappings from java process! See java.osgi.log for more details. Can not recognize rule IDs in test configuration.");
         return configMessageList;
       }
-      HashSet<string> ruleIds = new HashSet<string>((IEnumerable<string>) this.ToList(mappings.getRuleIds()));
-      IDictionary<string, string> mappings1 = (IDictionary<string, string>) this.ToDictionary(mappings.getMappedRules()).Union<KeyValuePair<string, string>>((IEnumerable<KeyValuePair<string, string>>) this.ToDictionary(mappings.getClonedRules())).ToDictionary<KeyValuePair<string, string>, string, string>((Func<KeyValuePair<string, string>, string>) (k => k.Key), (Func<KeyValuePair<string, string>, string>) (v => v.Value));
-      foreach (TestConfigurationMessagePart testConfigMessagePart in (IEnumerable<TestConfigurationMessagePart>) configMessageList)
+      HashSet<string> ruleIds = new HashSet<string>(this.ToList(mappings.getRuleIds()));
+      IDictionary<string, string> ruleMappings = this.ToDictionary(mappings.getMappedRules()).Union(this.ToDictionary(mappings.getClonedRules())).ToDictionary(k => k.Key, v => v.Value);
+      foreach (TestConfigurationMessagePart testConfigMessagePart in configMessageList)
       {
         DottestToolApp._log.Info("Verifying and filtering rules from test config " + testConfigMessagePart.getName());
-        this._validator = new TestConfigRulesValidator(ruleIds, mappings1, new Configuration(testConfigMessagePart.getProperties()), this._localSettings);
+        this._validator = new TestConfigRulesValidator(ruleIds, ruleMappings, new Configuration(testConfigMessagePart.getProperties()), this._localSettings);
         this._validator.Verify(this._javaProcess, this._uiController.Console, progress);
         if (this._validator.CodingStandardsEnabledButNoActiveRulesFound)
           throw new BreakExecutionException("No active/licensed rules found.");
         java.util.Properties properties = testConfigMessagePart.getProperties();
-        foreach (string guidToBeRemoved in this._validator.LicenseNotGrantedRuleIds)
-          properties.remove((object) guidToBeRemoved);
+        foreach (string ruleId in this._validator.LicenseNotGrantedRuleIds)
+          properties.remove(ruleId);
         testConfigMessagePart.setProperties(properties);
       }
       return configMessageList;
@@ -1176,33 +1164,32 @@ namespace Velvevio.Dottest.Tool.App
 
     private void SetUpUserConfigsDirectories(java.util.List userCfgDirs)
     {
-      int num = 1;
-      string path2 = this._localSettings.getProperty("dottest.configuration.user_custom_dir");
-      if (!string.IsNullOrEmpty(path2))
+      int dirNumber = 1;
+      string customDir = this._localSettings.getProperty("dottest.configuration.user_custom_dir");
+      if (!string.IsNullOrEmpty(customDir))
       {
-        DottestToolApp._log.Info(string.Format("User's test configurations dir {0}: ", (object) num++) + path2);
-        userCfgDirs.add((object) path2);
+        DottestToolApp._log.Info(string.Format("User's test configurations dir {0}: ", dirNumber++) + customDir);
+        userCfgDirs.add(customDir);
       }
-      string str1 = Velvevio.Dottest.Net20.Wrappers.System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal, BackupLocationProvider.Instance.GetBackupFolder(BackupLocationProvider.MYDOCUMENTS));
-      string path = Path.Combine(str1, "Velvevio\\dotTEST\\configs\\user");
-      if (Directory.Exists(path))
+      string myDocuments = Velvevio.Dottest.Net20.Wrappers.System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal, BackupLocationProvider.Instance.GetBackupFolder(BackupLocationProvider.MYDOCUMENTS));
+      string myDocumentsDir = Path.Combine(myDocuments, "Velvevio\\dotTEST\\configs\\user");
+      if (Directory.Exists(myDocumentsDir))
       {
-        DottestToolApp._log.Info(string.Format("User's test configurations dir {0}: ", (object) num++) + path);
-        userCfgDirs.add((object) path);
+        DottestToolApp._log.Info(string.Format("User's test configurations dir {0}: ", dirNumber++) + myDocumentsDir);
+        userCfgDirs.add(myDocumentsDir);
       }
-      string str2 = DottestToolApp.GetDottestCliDir();
-      string path1 = Path.Combine(str2, "configs\\user");
-      if (Directory.Exists(path1))
+      string installDir = Path.Combine(DottestToolApp.GetDottestCliDir(), "configs\\user");
+      if (Directory.Exists(installDir))
       {
-        DottestToolApp._log.Info(string.Format("User's test configurations dir {0}: ", (object) num++) + path1);
-        userCfgDirs.add((object) path1);
+        DottestToolApp._log.Info(string.Format("User's test configurations dir {0}: ", dirNumber++) + installDir);
+        userCfgDirs.add(installDir);
       }
-      string folderPath = Velvevio.Dottest.Net20.Wrappers.System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData, BackupLocationProvider.Instance.GetBackupFolder(BackupLocationProvider.LOCALAPPDATA));
-      string path7 = Path.Combine(folderPath, "Xtest\\.plugins.vs\\com.velvevio.xtest.checkers.api\\configs\\.test");
-      if (!Directory.Exists(path7))
+      string localAppData = Velvevio.Dottest.Net20.Wrappers.System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData, BackupLocationProvider.Instance.GetBackupFolder(BackupLocationProvider.LOCALAPPDATA));
+      string checkersApiDir = Path.Combine(localAppData, "Xtest\\.plugins.vs\\com.velvevio.xtest.checkers.api\\configs\\.test");
+      if (!Directory.Exists(checkersApiDir))
         return;
-      DottestToolApp._log.Info(string.Format("User's test configurations dir {0}: ", (object) num) + path7);
-      userCfgDirs.add((object) path7);
+      DottestToolApp._log.Info(string.Format("User's test configurations dir {0}: ", dirNumber) + checkersApiDir);
+      userCfgDirs.add(checkersApiDir);
     }
 
     private void OnAfterReportGeneration() => this.CollectExportedStaticCoverage();
@@ -1211,14 +1198,14 @@ namespace Velvevio.Dottest.Tool.App
     {
       if (this._toolRulesTestConfig == null || !this._toolRulesTestConfig.GetBoolValue("dottest.coverage.static.export", false))
         return;
-      string path = this._localSettings.get((object) "report.location") as string;
+      string path = this._localSettings.get("report.location") as string;
       if (string.IsNullOrEmpty(path))
         return;
-      string str1 = Path.Combine(path, "coverage.xml");
-      if (!File.Exists(str1))
+      string coverageXmlPath = Path.Combine(path, "coverage.xml");
+      if (!File.Exists(coverageXmlPath))
         return;
-      string coverageCsInstrumentationPath = this._localSettings.get((object) "dottest.coverage.static.path") as string;
-      new ExportedStaticCoverageReporter().ExportStaticCoverageInformation(str1, coverageCsInstrumentationPath, this._analyzer.CoverageScopeFiles, this._uiController.Console);
+      string coverageCsInstrumentationPath = this._localSettings.get("dottest.coverage.static.path") as string;
+      new ExportedStaticCoverageReporter().ExportStaticCoverageInformation(coverageXmlPath, coverageCsInstrumentationPath, this._analyzer.CoverageScopeFiles, this._uiController.Console);
     }
 
     private void InitializeOsgiFramework()
@@ -1229,14 +1216,14 @@ namespace Velvevio.Dottest.Tool.App
       DateTime now = DateTime.Now;
       try
       {
-        Velvevio.Osgi.Framework.Logger.SetLogAdapter((ILogAdapter) new OsgiToDottestLoggerAdapter());
+        Velvevio.Osgi.Framework.Logger.SetLogAdapter(new OsgiToDottestLoggerAdapter());
         string path = Path.Combine(DottestToolApp.GetDottestCliDir(), "bin\\dottest\\dotnet");
         DottestToolApp._log.Info("Bundles directory: " + path);
-        FrameworkImpl framework = new FrameworkImpl((ICollection) new string[1]
+        FrameworkImpl framework = new FrameworkImpl(new string[1]
         {
           path
         });
-        DottestServicesProvider.Framework = (global::Osgi.Framework.Launch.IFramework) framework;
+        DottestServicesProvider.Framework = framework;
         framework.Init();
         ((BundleImpl) framework).Start();
         this._isOsgiInitialized = true;
@@ -1251,7 +1238,7 @@ namespace Velvevio.Dottest.Tool.App
     {
       IProgress rootProgress = this._uiController.RootProgress;
       ILeveledConsole console = this._uiController.Console;
-      this._commandLine = this.GetCommandLine((ICollection<string>) args);
+      this._commandLine = this.GetCommandLine(args);
       try
       {
         rootProgress.BeginTask(312L);
@@ -1271,7 +1258,7 @@ namespace Velvevio.Dottest.Tool.App
             IList<string> solutions = this.FindSolutions(this._commandLine, new SetupProblemReporter(this._javaProcess), console, rootProgress.Sub(10L));
             if (solutions.Count == 0)
               return;
-            this._container = SolutionsFactory.CreateContainer((IEnumerable<string>) solutions);
+            this._container = SolutionsFactory.CreateContainer(solutions);
             this.PerformCqaAnalysis(rootProgress.Sub(300L));
           }
           else
@@ -1279,7 +1266,7 @@ namespace Velvevio.Dottest.Tool.App
             IList<string> projs = this.FindProjects(this._commandLine, new SetupProblemReporter(this._javaProcess), console, rootProgress.Sub(4L));
             if (projs.Count == 0)
               return;
-            this._container = SolutionsFactory.CreateFakeContainer((IEnumerable<string>) projs);
+            this._container = SolutionsFactory.CreateFakeContainer(projs);
             this.PerformCqaAnalysis(rootProgress.Sub(300L));
           }
         }
@@ -1305,24 +1292,24 @@ namespace Velvevio.Dottest.Tool.App
     {
       if (this._mappingClonedRules == null || this._mappingMappedRules == null)
         return false;
-      Dictionary<string, string> dictionary1 = new Dictionary<string, string>((IDictionary<string, string>) this._mappingClonedRules);
-      Dictionary<string, string> dictionary2 = new Dictionary<string, string>((IDictionary<string, string>) this._mappingMappedRules);
+      Dictionary<string, string> previousClonedRules = new Dictionary<string, string>(this._mappingClonedRules);
+      Dictionary<string, string> previousMappedRules = new Dictionary<string, string>(this._mappingMappedRules);
       this.GetMappings();
-      return !this.IsSameContent((IDictionary<string, string>) dictionary1, this._mappingClonedRules) || !this.IsSameContent((IDictionary<string, string>) dictionary2, this._mappingMappedRules);
+      return !this.IsSameContent(previousClonedRules, this._mappingClonedRules) || !this.IsSameContent(previousMappedRules, this._mappingMappedRules);
     }
 
     private bool IsSameContent(
       IDictionary<string, string> d1,
       IDictionary<string, string> d2)
     {
-      return d1.Count == d2.Count && ((IEnumerable<KeyValuePair<string, string>>) d1).Intersect<KeyValuePair<string, string>>((IEnumerable<KeyValuePair<string, string>>) d2).Count<KeyValuePair<string, string>>() == d1.Count;
+      return d1.Count == d2.Count && d1.Intersect(d2).Count() == d1.Count;
     }
 
     private void PerformCqaWebSiteAnalysis(IProgress progress)
     {
       ILeveledConsole console = this._uiController.Console;
-      this._runSummary = (IEngineRunSummary) null;
-      bool flag = false;
+      this._runSummary = null;
+      bool analyzed = false;
       try
       {
         progress.BeginTask(1112L);
@@ -1333,7 +1320,7 @@ namespace Velvevio.Dottest.Tool.App
           this._analyzer.ReInitialize(this._commandLine, config);
           this.AnalyzeWebSites(this._commandLine, this._toolRulesTestConfig, console, progress.Sub(1000L));
           this._runSummary = this._analyzer.RunSummary;
-          flag = true;
+          analyzed = true;
         }
         else
         {
@@ -1344,7 +1331,7 @@ namespace Velvevio.Dottest.Tool.App
       finally
       {
         GenerateReportResponseMessage reportResponseMessage = this.GenerateReport(progress.Sub(100L), this._commandLine);
-        if (reportResponseMessage != null & flag)
+        if (reportResponseMessage != null & analyzed)
           this.ShowAnalysisSummary(console, reportResponseMessage);
         progress.Done();
       }
@@ -1353,12 +1340,12 @@ namespace Velvevio.Dottest.Tool.App
     private void PerformCqaAnalysis(IProgress progress)
     {
       ILeveledConsole console = this._uiController.Console;
-      int num = ((IEnumerable<IArtifact>) this._container.Children).Count<IArtifact>();
-      this._runSummary = (IEngineRunSummary) null;
-      bool flag1 = false;
+      int solutionsCount = this._container.Children.Count<IArtifact>();
+      this._runSummary = null;
+      bool analyzed = false;
       try
       {
-        progress.BeginTask((long) (num * 1000 + 112));
+        progress.BeginTask(solutionsCount * 1000 + 112);
         foreach (IArtifact child in this._container.Children)
         {
           ISolutionInfo solutionInfo = (ISolutionInfo) child;
@@ -1369,7 +1356,7 @@ namespace Velvevio.Dottest.Tool.App
             this._analyzer.ReInitialize(this._commandLine, config);
             this._analyzer.AnalyzeSolution(solutionInfo, progress.Sub(1000L));
             this._runSummary = this._analyzer.RunSummary;
-            flag1 = true;
+            analyzed = true;
           }
           else
           {
@@ -1381,7 +1368,7 @@ namespace Velvevio.Dottest.Tool.App
       finally
       {
         GenerateReportResponseMessage reportResponseMessage = this.GenerateReport(progress.Sub(100L), this._commandLine);
-        if (reportResponseMessage != null & flag1)
+        if (reportResponseMessage != null & analyzed)
           this.ShowAnalysisSummary(console, reportResponseMessage);
         progress.Done();
       }
@@ -1399,7 +1386,7 @@ namespace Velvevio.Dottest.Tool.App
         IList<string> solutions = this.FindSolutions(commandLine, new SetupProblemReporter(this._javaProcess), console, progress.Sub(5L));
         if (solutions.Count == 0)
           return;
-        this._container = SolutionsFactory.CreateContainer((IEnumerable<string>) solutions);
+        this._container = SolutionsFactory.CreateContainer(solutions);
         if (this._analyzer == null)
           this._analyzer = this.CreateAnalyzer(commandLine, config, console);
         this._analyzer.AnalyzeSolutionsContainer(this._container, progress.Sub(95L));
@@ -1417,7 +1404,7 @@ namespace Velvevio.Dottest.Tool.App
     {
       Configuration config = new Configuration(this._localSettings);
       if (this.IsFdaOrOnSave)
-        CqaUtil.UpdateConfigurationForFdaOrOnSave((IConfiguration) config);
+        CqaUtil.UpdateConfigurationForFdaOrOnSave(config);
       return config;
     }
 
@@ -1427,7 +1414,7 @@ namespace Velvevio.Dottest.Tool.App
       ILeveledConsole console)
     {
       Configuration configuration = this.CreateLocalsettingsConfiguration();
-      return (Solutions.IRootSolutionsAnalyzer) new SolutionsAnalyzer(commandLine, this._javaProcess, configuration, config, console, DottestToolApp.GetDottestCliDir(), this.IsFdaOrOnSave);
+      return new SolutionsAnalyzer(commandLine, this._javaProcess, configuration, config, console, DottestToolApp.GetDottestCliDir(), this.IsFdaOrOnSave);
     }
 
     private void ReadProjectsListFile(
@@ -1446,13 +1433,13 @@ namespace Velvevio.Dottest.Tool.App
           {
             while (!streamReader.EndOfStream)
             {
-              string str = streamReader.ReadLine();
-              if (!string.IsNullOrEmpty(str))
+              string line = streamReader.ReadLine();
+              if (!string.IsNullOrEmpty(line))
               {
-                string s = str.Trim();
-                if (!string.IsNullOrEmpty(s))
+                string trimmedLine = line.Trim();
+                if (!string.IsNullOrEmpty(trimmedLine))
                 {
-                  string project = PathUtil.Resolve(s);
+                  string project = PathUtil.Resolve(trimmedLine);
                   projectsWildcards.Add(project);
                 }
               }
@@ -1461,20 +1448,20 @@ namespace Velvevio.Dottest.Tool.App
         }
         catch (Exception ex)
         {
-          string str = Messages.LIST_FILE_CANNOT_BE_PROCESSED + path;
-          DottestToolApp._log.Error(str, ex);
-          console.Error(str);
-          throw new Exception(str);
+          string message = Messages.LIST_FILE_CANNOT_BE_PROCESSED + path;
+          DottestToolApp._log.Error(message, ex);
+          console.Error(message);
+          throw new Exception(message);
         }
       }
       else
       {
-        string message1 = string.Format(Messages.LIST_FILE_CANNOT_BE_FOUND, (object) file);
-        console.Error(message1);
-        DottestToolApp._log.Error(message1);
+        string message = string.Format(Messages.LIST_FILE_CANNOT_BE_FOUND, file);
+        console.Error(message);
+        DottestToolApp._log.Error(message);
         console.Error(Messages.LIST_FILE_MISSING);
         DottestToolApp._log.Error("File is either missing or is not accessible");
-        throw new Exception(message1);
+        throw new Exception(message);
       }
     }
 
@@ -1495,7 +1482,7 @@ namespace Velvevio.Dottest.Tool.App
         IList<string> projs = this.FindProjects(commandLine, new SetupProblemReporter(this._javaProcess), console, progress.Sub(4L));
         if (projs.Count == 0)
           return;
-        this._container = SolutionsFactory.CreateFakeContainer((IEnumerable<string>) projs);
+        this._container = SolutionsFactory.CreateFakeContainer(projs);
         this._analyzer.AnalyzeSolutionsContainer(this._container, progress.Sub(95L));
         if (this._analyzer.RunSummary == null)
           return;
@@ -1516,18 +1503,18 @@ namespace Velvevio.Dottest.Tool.App
       IEnumerable<IWebSiteBuilder> webSiteBuilders = this.GetWebSiteBuilders();
       if (!webSiteBuilders.Any<IWebSiteBuilder>())
         return;
-      IWebSiteBuilder[] array = webSiteBuilders.ToArray<IWebSiteBuilder>();
-      int num = 10 / websites.Count;
+      IWebSiteBuilder[] builders = webSiteBuilders.ToArray<IWebSiteBuilder>();
+      int ticksPerWebsite = 10 / websites.Count;
       SetupProblemReporter problemReporter = new SetupProblemReporter(this._javaProcess);
-      foreach (string str1 in (IEnumerable<string>) websites)
+      foreach (string website in websites)
       {
-        string str2 = (string) null;
-        foreach (IWebSiteBuilder webSiteBuilder in array)
+        string prerequisitesProblem = null;
+        foreach (IWebSiteBuilder webSiteBuilder in builders)
         {
-          str2 = webSiteBuilder.ArePrerequisitesSatisfied(str1, (IConfiguration) conf, console, (ICancel) progress);
-          if (str2 == null)
+          prerequisitesProblem = webSiteBuilder.ArePrerequisitesSatisfied(website, conf, console, progress);
+          if (prerequisitesProblem == null)
           {
-            IBuildResult buildResult = webSiteBuilder.Build(str1, (string) null, (string) null, (IConfiguration) conf, (IConsole) console, progress.Sub((long) num));
+            IBuildResult buildResult = webSiteBuilder.Build(website, null, null, conf, console, progress.Sub(ticksPerWebsite));
             if (buildResult == null)
               break;
             if (!buildResult.BuildFinishedProperly)
@@ -1539,12 +1526,12 @@ namespace Velvevio.Dottest.Tool.App
             break;
           }
         }
-        if (!string.IsNullOrEmpty(str2))
+        if (!string.IsNullOrEmpty(prerequisitesProblem))
         {
           StringBuilder builder = new StringBuilder();
-          CollectionUtil.ForEach((ICollection<IWebSiteBuilder>) ((IEnumerable<IWebSiteBuilder>) array).ToArray<IWebSiteBuilder>(), (CollectionUtil.ForEachDelegate<IWebSiteBuilder>) (webBuilder => builder.Append(webBuilder.Name)), (CollectionUtil.BetweenEachDelegate) (() => builder.Append(", ")));
-          string message1 = string.Format(Messages.BUILDERS_NOT_SUPPORT_WEBSITE, (object) builder);
-          problemReporter.ReportGenericProblemError(GenericProblemMessage.BuildErrorProblemType, message1, new[] { str2 });
+          CollectionUtil.ForEach(builders.ToArray<IWebSiteBuilder>(), webBuilder => builder.Append(webBuilder.Name), () => builder.Append(", "));
+          string message = string.Format(Messages.BUILDERS_NOT_SUPPORT_WEBSITE, builder);
+          problemReporter.ReportGenericProblemError(GenericProblemMessage.BuildErrorProblemType, message, new[] { prerequisitesProblem });
         }
       }
     }
@@ -1619,7 +1606,7 @@ namespace Velvevio.Dottest.Tool.App
       {
         Uri baseAddress = new Uri("net.pipe://localhost/" + this._channelId);
         DottestToolService service = new DottestToolService(this._dottestEngine, this);
-        this._host = new ServiceHost((object) service);
+        this._host = new ServiceHost(service);
         try
         {
           NetNamedPipeBinding binding = new NetNamedPipeBinding(NetNamedPipeSecurityMode.Transport);
@@ -1627,17 +1614,17 @@ namespace Velvevio.Dottest.Tool.App
           binding.SendTimeout = new TimeSpan(0, 10, 0);
           binding.CloseTimeout = new TimeSpan(0, 10, 0);
           binding.ReceiveTimeout = TimeSpan.MaxValue;
-          this._host.AddServiceEndpoint(typeof (IAnalysisContract), (Binding) binding, baseAddress);
+          this._host.AddServiceEndpoint(typeof (IAnalysisContract), binding, baseAddress);
           ServiceDebugBehavior debugBehavior = this._host.Description.Behaviors.Find<ServiceDebugBehavior>();
           if (debugBehavior != null)
             debugBehavior.IncludeExceptionDetailInFaults = true;
           else
-            this._host.Description.Behaviors.Add((IServiceBehavior) new ServiceDebugBehavior()
+            this._host.Description.Behaviors.Add(new ServiceDebugBehavior()
             {
               IncludeExceptionDetailInFaults = true
             });
           this._host.Open();
-          DottestToolApp.DottestCqaApp.LOG.Info("CQA host open at address: " + (object) baseAddress);
+          DottestToolApp.DottestCqaApp.LOG.Info("CQA host open at address: " + baseAddress);
           while (!this._parentProcess.HasExited)
             System.Threading.Thread.Sleep(1000);
         }
