@@ -36,7 +36,7 @@ namespace Velvevio.Dottest.Tool.App
 
         private static Int32 ResolveTimeout((String key, Object configurationValue, Int32 defaultValue) data)
         {
-            if ((data.configurationValue as String) is String str && Int32.TryParse(str, out Int32 intValue) && (intValue > 0))
+            if (data.configurationValue is String str && Int32.TryParse(str, out Int32 intValue) && (intValue > 0))
             {
                 return intValue;
             }
@@ -50,33 +50,33 @@ namespace Velvevio.Dottest.Tool.App
         {
             if (message is TestConfigurationsRequestMessage)
             {
-                return ("TestConfigurationRequestTimeoutSec", GetDataKeyFromSettings(properties, config, "dottest.timeouts.testconfiguration"), 300);
+                return ("TestConfigurationRequestTimeoutSec", GetValueFromSettings(properties, config, "dottest.timeouts.testconfiguration"), 300);
             }
             else if (message is InitializeReportsRequestMessage)
             {
-                return ("InitializeReportsRequestTimeoutSec", GetDataKeyFromSettings(properties, config, "dottest.timeouts.initializereports"), 60);
+                return ("InitializeReportsRequestTimeoutSec", GetValueFromSettings(properties, config, "dottest.timeouts.initializereports"), 60);
             }
             else if (message is GenerateReportRequestMessage)
             {
-                return ("GenerateReportRequestTimeoutSec", GetDataKeyFromSettings(properties, config, "dottest.timeouts.generatereports"), 900);
+                return ("GenerateReportRequestTimeoutSec", GetValueFromSettings(properties, config, "dottest.timeouts.generatereports"), 900);
             }
             else if (message is ProcessScopeRequestMessage)
             {
-                return ("ProcessScopeRequestTimeoutSec", GetDataKeyFromSettings(properties, config, "dottest.timeouts.processcope"), 7200);
+                return ("ProcessScopeRequestTimeoutSec", GetValueFromSettings(properties, config, "dottest.timeouts.processcope"), 7200);
             }
             else if (message is AbstractLicenseRequest)
             {
-                return ("LicenseRequestTimeoutSec", GetDataKeyFromSettings(properties, config, "dottest.timeouts.license"), 600);
+                return ("LicenseRequestTimeoutSec", GetValueFromSettings(properties, config, "dottest.timeouts.license"), 600);
             }
             return (String.Empty, null, 60);
         }
 
-        private static Object GetDataKeyFromSettings(Properties properties, IConfiguration config, String key)
+        private static Object GetValueFromSettings(Properties properties, IConfiguration config, String key)
         {
-            Object value = properties?.get((Object)key);
+            Object value = properties?.get(key);
             if (value == null)
             {
-                value = config?.GetInt(key) as Int32?;
+                value = config?.GetInt(key);
             }
             return value;
         }

@@ -34,13 +34,13 @@ namespace Velvevio.Dottest.Tool.App
         public int GetInt(string key)
         {
             string value = _properties.getProperty(key);
-            return value != null && int.TryParse(value, out int defaultValueInt) ? defaultValueInt : 0;
+            return value != null && int.TryParse(value, out int parsedValue) ? parsedValue : 0;
         }
 
         public int GetInt(string key, int defaultValue)
         {
             string value = _properties.getProperty(key);
-            return value != null && int.TryParse(value, out int defaultValueInt) ? defaultValueInt : defaultValue;
+            return value != null && int.TryParse(value, out int parsedValue) ? parsedValue : defaultValue;
         }
 
         public bool GetBool(string key, bool defaultValue)

@@ -102,15 +102,15 @@ namespace Velvevio.Dottest.Tool.App
 
             public override void onMessageReceived(object obj, MessageReceivedEventArgs mrea)
             {
-                var write = (ProgressTickMessage)mrea.getMessage();
+                var tickMessage = (ProgressTickMessage)mrea.getMessage();
 
-                if (write.getProgressIdentifier() == _identifier)
+                if (tickMessage.getProgressIdentifier() == _identifier)
                 {
-                    LocalRulesMessageFilter(write);
-                    if (CommunicatorConsoleMessageListener.adapt(write.getSeverity()) >= _verbosity)
+                    LocalRulesMessageFilter(tickMessage);
+                    if (CommunicatorConsoleMessageListener.adapt(tickMessage.getSeverity()) >= _verbosity)
                     {
-                        _progress.Set(write.getPercentage());
-                        _progress.SetSubMessage(write.getMessage());
+                        _progress.Set(tickMessage.getPercentage());
+                        _progress.SetSubMessage(tickMessage.getMessage());
                         LastPing = DateTime.Now;
                     }
                     
@@ -120,14 +120,14 @@ namespace Velvevio.Dottest.Tool.App
 
             public long ProgressIdentifier { get { return _identifier; } }
 
-            private void LocalRulesMessageFilter(ProgressTickMessage write)
+            private void LocalRulesMessageFilter(ProgressTickMessage tickMessage)
             {
-                string message = write.getMessage();
+                string message = tickMessage.getMessage();
                 string refreshingLocalRules = "Refreshing local rules:";
 
                 int result;
                 if (message.StartsWith(refreshingLocalRules) && !int.TryParse(message.Remove(0, refreshingLocalRules.Length).Trim().Trim('%'), out result))
-                    write.setSeverity(ConsoleMessageSeverity.LOW);
+                    tickMessage.setSeverity(ConsoleMessageSeverity.LOW);
             }
 
         }
@@ -189,8 +189,7 @@ namespace Velvevio.Dottest.Tool.App
 
         public DottestJavaProcess(ToolCommandLineInterface commandLineInterface)
         {
-            var wrapped = ToolCommandLineInterfaceWrapper.Create(commandLineInterface);
-            _commandLineInterface = wrapped;
+            _commandLineInterface = ToolCommandLineInterfaceWrapper.Create(commandLineInterface);
             Verbosity = MessageSeverity.Warn;
         }
 
@@ -358,12 +357,12 @@ namespace Velvevio.Dottest.Tool.App
                 commonSwitches.Add("-Ddottest.version=" + ToolVersionUtil.ShortVersion);
                 commonSwitches.Add("-Ddottest.analyzer.version=" + ToolVersionUtil.InternalVersion);
 
-                var progFilesSettings = _commandLineInterface.Settings;
+                var settingsFiles = _commandLineInterface.Settings;
 
-                if (progFilesSettings != null && progFilesSettings.Count > 0)
+                if (settingsFiles != null && settingsFiles.Count > 0)
                 {
-                    var set = string.Join(";", progFilesSettings);
-                    commonSwitches.Add("-Dcom.velvevio.dottest.app.localsettings=\"" + set + "\"");
+                    var localSettings = string.Join(";", settingsFiles);
+                    commonSwitches.Add("-Dcom.velvevio.dottest.app.localsettings=\"" + localSettings + "\"");
                 }
 
                 commonSwitches.Add("-Dcom.velvevio.xtest.logging.config.file=\"" +

@@ -47,7 +47,7 @@ namespace Velvevio.Dottest.Tool.App
         #region fields
 
         readonly IDictionary<string, int> _fixtureDuplicationMap = new Dictionary<string, int>();
-        private readonly DottestJavaProcess _server;
+        private readonly DottestJavaProcess _javaProcess;
         private static int _counter = 0;
         private ILeveledConsole _console;
         #endregion
@@ -58,16 +58,16 @@ namespace Velvevio.Dottest.Tool.App
 
         #endregion
 
-        public JavaCheckerDriverListener(DottestJavaProcess server, ILeveledConsole console)
+        public JavaCheckerDriverListener(DottestJavaProcess javaProcess, ILeveledConsole console)
         {
-            _server = server;
+            _javaProcess = javaProcess;
             _console = console;
         }
 
-        public JavaCheckerDriverListener(DottestJavaProcess server, ILeveledConsole console,
+        public JavaCheckerDriverListener(DottestJavaProcess javaProcess, ILeveledConsole console,
             IDictionary<string, KeyValuePair<AssemblyLocalizer, LocalizerExplorer>> locationsProvider)
         {
-            _server = server;
+            _javaProcess = javaProcess;
             _console = console;
             _locationsProvider = locationsProvider;
         }
@@ -306,7 +306,7 @@ namespace Velvevio.Dottest.Tool.App
             SerializableResultsCollection.serialize(collection, new global::java.io.File(requestFilePath));
             var messageToSend = new global::com.velvevio.dottest.messages.results.ReportResultsRequest();
             messageToSend.setRequestFile(requestFilePath);
-            _server.SendRequestAsync(messageToSend);
+            _javaProcess.SendRequestAsync(messageToSend);
         }
 
         /// <summary>
@@ -557,26 +557,26 @@ namespace Velvevio.Dottest.Tool.App
         private void AdaptTest(TestDefinition testDefinition, TypeLocalizer parentSuite, LocalizerExplorer explorer,
             List<SerializableTest> tests, IArtifact sln, SerializableResultsCollection collection, string idPrefix, int? fixtureNumerator)
         {
-            var nUnitTest = new SerializableTest();
+            var serializableTest = new SerializableTest();
             if (!string.IsNullOrEmpty(idPrefix))
             {
-                nUnitTest.setId(idPrefix + "_" + testDefinition.Id + (fixtureNumerator.HasValue ? "_" + fixtureNumerator.ToString() : null));
+                serializableTest.setId(idPrefix + "_" + testDefinition.Id + (fixtureNumerator.HasValue ? "_" + fixtureNumerator.ToString() : null));
             }
             else
             {
                 if (!fixtureNumerator.HasValue)
                 {
-                    nUnitTest.setId(testDefinition.Id);
+                    serializableTest.setId(testDefinition.Id);
                 }
                 else
                 {
-                    nUnitTest.setId(testDefinition.Id + "_" + fixtureNumerator.ToString() );
+                    serializableTest.setId(testDefinition.Id + "_" + fixtureNumerator.ToString() );
                 }
             }
-            nUnitTest.setName(testDefinition.Name);
-            nUnitTest.setStatus(testDefinition.Status.ToString());
-            nUnitTest.setExecutionTime(testDefinition.ExecutionTime);
-            nUnitTest.setRelations(ToJavaMap(testDefinition.Relations));
+            serializableTest.setName(testDefinition.Name);
+            serializableTest.setStatus(testDefinition.Status.ToString());
+            serializableTest.setExecutionTime(testDefinition.ExecutionTime);
+            serializableTest.setRelations(ToJavaMap(testDefinition.Relations));
 
             var location = testDefinition.Location;
 
@@ -608,14 +608,14 @@ namespace Velvevio.Dottest.Tool.App
             }
             if (location != null)
             {
-                nUnitTest.setEndingLine(location.EndLine);
-                nUnitTest.setStartingLine(location.StartLine);
-                nUnitTest.setEndingLineOffset(location.EndColumn);
-                nUnitTest.setStartingLineOffset(location.StartColumn);
-                nUnitTest.setFile(location.FileResource.Path);
+                serializableTest.setEndingLine(location.EndLine);
+                serializableTest.setStartingLine(location.StartLine);
+                serializableTest.setEndingLineOffset(location.EndColumn);
+                serializableTest.setStartingLineOffset(location.StartColumn);
+                serializableTest.setFile(location.FileResource.Path);
             }
 
-            tests.Add(nUnitTest);
+            tests.Add(serializableTest);
             
             if (testDefinition.Status != Status.NONE && testDefinition.Result != null)
             {
@@ -624,20 +624,20 @@ namespace Velvevio.Dottest.Tool.App
                 violation.setMessage(executionResult.Message);
                 violation.setExecutionException(ExecutionExceptionConverter.AdaptExecutionException(
                     new SolutionSerializableFrameLocationFactory(sln), executionResult.ResultTrace));
-                violation.setTestCaseId(nUnitTest.getId());
+                violation.setTestCaseId(serializableTest.getId());
                 violation.setTestStatus(TestStatusConverter.Convert(testDefinition.Status));
                 collection.getExecutionViolations().add(violation);
             }
         }
 
-        private Hashtable ToJavaMap(IDictionary<string, string> list)
+        private Hashtable ToJavaMap(IDictionary<string, string> dictionary)
         {
-            Hashtable res = new Hashtable();
-            foreach (var entry in list)
+            Hashtable map = new Hashtable();
+            foreach (var entry in dictionary)
             {
-                res.put(entry.Key, entry.Value);
+                map.put(entry.Key, entry.Value);
             }
-            return res;
+            return map;
         }
 
         public void AfterStaticCoverageComputed(IEnumerable<string> staticCoverageFiles, bool isMergeMode, bool isCollectStaticCoverageMode)
@@ -646,14 +646,14 @@ namespace Velvevio.Dottest.Tool.App
             msg.setIsCollectStaticCoverageMode(isCollectStaticCoverageMode);
             msg.setIsMergeCoverageMode(isMergeMode);
             msg.setCoverageFiles(staticCoverageFiles.ToArray());
-            _server.SendRequestAsync(msg);
+            _javaProcess.SendRequestAsync(msg);
         }
 
         public void ComputeDynamicCoverage(string[] dynamicCoverageDirs)
         {
             var processMsg = new global::com.velvevio.dottest.messages.coverage.ProcessDynamicCoverageRequestMessage();
             processMsg.setCoverageDirs(dynamicCoverageDirs);
-            _server.SendRequestWaitForResponse<global::com.velvevio.dottest.messages.coverage.ProcessDynamicCoverageRequestMessage,
+            _javaProcess.SendRequestWaitForResponse<global::com.velvevio.dottest.messages.coverage.ProcessDynamicCoverageRequestMessage,
                 global::com.velvevio.dottest.messages.coverage.ProcessDynamicCoverageResponseMessage>(processMsg,
                 TimeSpan.FromMinutes(2));
         }
@@ -662,26 +662,26 @@ namespace Velvevio.Dottest.Tool.App
         {
             var msg = new global::com.velvevio.dottest.messages.metrics.ProcessMetricsResultsMessage();
             msg.setMetricsResultsPath(resultsFile);
-            _server.SendRequestAsync(msg);
+            _javaProcess.SendRequestAsync(msg);
         }
 
         public void AfterRoslynRulesResultsReported(string resultsFile)
         {
             var msg = new global::com.velvevio.dottest.messages.metrics.ProcessRoslynRulesResultsMessage();
             msg.setRoslynRulesResultsPath(resultsFile);
-            _server.SendRequestAsync(msg);
+            _javaProcess.SendRequestAsync(msg);
         }
 
         public void AfterMachineLearningAnalysisCompleted(string resultsFile)
         {
             var msg = new global::com.velvevio.dottest.messages.mlearning.ProcessMachineLearningResultsMessage();
             msg.setResultsPath(resultsFile);
-            _server.SendRequestAsync(msg);
+            _javaProcess.SendRequestAsync(msg);
         }
 
         public void AfterSetupProblem(string problemType, int problemSeverity, string problemMessage, string[] problemErrors)
         {
-            SetupProblemReporter setupProblemReporter = new SetupProblemReporter(_server.Server);
+            SetupProblemReporter setupProblemReporter = new SetupProblemReporter(_javaProcess.Server);
             setupProblemReporter.ReportGenericProblem(problemType, problemMessage, problemSeverity, problemErrors);
         }
     }

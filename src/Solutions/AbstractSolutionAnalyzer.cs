@@ -359,12 +359,12 @@ namespace Velvevio.Dottest.Tool.App.Solutions
             {
                 if (ConfigurationNameComparer.Compare(info.ConfigurationName, solutionConfig) == 0)
                 {
-                    var definition2 = info.Resolve();
-                    if (definition2 != null)
+                    var configurationDefinition = info.Resolve();
+                    if (configurationDefinition != null)
                     {
                         LOG.Warn("Resolved unambiguously solution configuration but target platform is uncertain.");
                         console.Warn(string.Format(Messages.CONFIGURATION_DEFAULT_SPECIFY_PLATFORM_SWITCH, info.ConfigurationName, info.PlatformName), MessageSeverity.Warning);
-                        return definition2;
+                        return configurationDefinition;
                     }
 
                     if (definition.SolutionPath != null)
@@ -392,8 +392,8 @@ namespace Velvevio.Dottest.Tool.App.Solutions
             string projectConfig = !string.IsNullOrEmpty(_commandLine.ProjectConfig) ? _commandLine.ProjectConfig : _configuration.GetString("dottest.build.project_config");
             if (ConfigurationNameComparer.Compare(info.ConfigurationName, projectConfig) == 0 && ConfigurationNameComparer.Compare(info.PlatformName, platform) == 0)
             {
-                var definition2 = info.Resolve();
-                if (definition2 != null)
+                var configurationDefinition = info.Resolve();
+                if (configurationDefinition != null)
                 {
                     LOG.Info("Resolved unambiguously solution configuration and target platform: " + info.FullName);
                     if (string.IsNullOrEmpty(info.ConfigurationName))
@@ -412,7 +412,7 @@ namespace Velvevio.Dottest.Tool.App.Solutions
                         console.Info(string.Format(Messages.PLATFORM_AUTO_RESOLVE, info.ConfigurationName), MessageSeverity.Warning);
                     }
 
-                    return definition2;
+                    return configurationDefinition;
                 }
 
                 LOG.Error("Cannot resolve solution configuration and target platform: " + info.FullName);
@@ -434,12 +434,12 @@ namespace Velvevio.Dottest.Tool.App.Solutions
             {
                 if (ConfigurationNameComparer.Compare(info.ConfigurationName, solutionConfig) == 0 && ConfigurationNameComparer.Compare(info.PlatformName, platform) == 0)
                 {
-                    var definition2 = info.Resolve();
-                    if (definition2 != null)
+                    var configurationDefinition = info.Resolve();
+                    if (configurationDefinition != null)
                     {
                         LOG.Info("Resolved unambiguously solution configuration and target platform: " + info.FullName);
                         console.Info(string.Format(Messages.USING_SOLUTION_PLATFORM, info.ConfigurationName, info.PlatformName), MessageSeverity.Warning);
-                        return definition2;
+                        return configurationDefinition;
                     }
 
                     LOG.Error("Cannot resolve solution configuration and target platform: " + info.FullName);
@@ -556,7 +556,7 @@ namespace Velvevio.Dottest.Tool.App.Solutions
                 if (request != null)
                 {
                     DateTime before = System.DateTime.Now;
-                    TimeSpan communicationTimeout = CommunicationTimeoutsResolver.ResolveTimeout((com.velvevio.dottest.communicator.AbstractMessage)request, _configuration);
+                    TimeSpan communicationTimeout = CommunicationTimeoutsResolver.ResolveTimeout(request, _configuration);
                     var response = _javaProcess.SendRequestWaitForResponse<com.velvevio.dottest.messages.scope.ProcessScopeRequestMessage,
                             com.velvevio.dottest.messages.scope.ProcessScopeResponseMessage>(request,
                             communicationTimeout,
