@@ -182,9 +182,9 @@ namespace Velvevio.Dottest.Tool.App
             {
                 if (File.Exists(hashFilePath))
                 {
-                    using (TextReader tmpRes = new StreamReader(hashFilePath))
+                    using (TextReader reader = new StreamReader(hashFilePath))
                     {
-                        string input = tmpRes.ReadLine();
+                        string input = reader.ReadLine();
 
                         if (!Int64.TryParse(input, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out previousHash))
                         {

@@ -173,8 +173,7 @@ namespace Velvevio.Dottest.Tool.App.Coverage
         DirectoryInfo dirInfo = new DirectoryInfo( defultDir );
         IEnumerable<FileInfo> files =
           dirInfo
-          .GetFiles( "*.xml" )
-          .Select( zipFile => zipFile );
+          .GetFiles( "*.xml" );
 
         if (files.FirstOrDefault() != null)
         {

@@ -44,10 +44,10 @@ namespace Velvevio.Dottest.Tool.App.Java
             }
             if (message is ProgressMessageMessage)
             {
-                var write = (ProgressMessageMessage)message;
+                var progressMessage = (ProgressMessageMessage)message;
                  
-                LocalRulesMessageFilter(write);
-                 _console.WriteLine(write.getMessage().PadLeft(7 + write.getMessage().Length), adapt(write.getSeverity()));
+                LocalRulesMessageFilter(progressMessage);
+                 _console.WriteLine(progressMessage.getMessage().PadLeft(7 + progressMessage.getMessage().Length), adapt(progressMessage.getSeverity()));
                 
                 return;
             }
@@ -55,12 +55,12 @@ namespace Velvevio.Dottest.Tool.App.Java
             LOG.Error($"Message: {message.GetType().FullName} is not supported.");
         }
 
-        private void LocalRulesMessageFilter(ProgressMessageMessage write) 
+        private void LocalRulesMessageFilter(ProgressMessageMessage progressMessage) 
         {
-            var messageText = write.getMessage().Trim();
+            var messageText = progressMessage.getMessage().Trim();
             if (messageText.StartsWith("Refreshing local rules:") && !messageText.EndsWith("%"))
             {
-                write.setSeverity(ConsoleMessageSeverity.LOW);
+                progressMessage.setSeverity(ConsoleMessageSeverity.LOW);
             }
         }
 

@@ -81,9 +81,9 @@ namespace Velvevio.Dottest.Tool.App.Scope {
         public bool Accept(IArtifact artifact) {
             if (_includeProjects.Any()) {
                 if (artifact is IProjectInfo proj) {
-                    string relativeLoc = proj.Location;
-                    foreach (var project in _includeProjects) {
-                        if (project.Match(relativeLoc).Success) {
+                    string projectLocation = proj.Location;
+                    foreach (var pattern in _includeProjects) {
+                        if (pattern.Match(projectLocation).Success) {
                             return true;
                         }
                     }

@@ -119,8 +119,8 @@ namespace Velvevio.Dottest.Tool.App.Scope {
 
             private readonly IList<AntPathPattern> _excludePatterns = new List<AntPathPattern>();
 
-            public ExcludeResourceFilter(IEnumerable<String> includePatterns) {
-                foreach (var pattern in includePatterns) {
+            public ExcludeResourceFilter(IEnumerable<String> excludePatterns) {
+                foreach (var pattern in excludePatterns) {
                     _excludePatterns.Add(new AntPathPattern(pattern));
                 }
             }
@@ -133,8 +133,8 @@ namespace Velvevio.Dottest.Tool.App.Scope {
                     } else {
                         relativePath = definition.FullResourcePath.Replace(@"/", @"\");
                     }
-                    foreach (var include in _excludePatterns) {
-                        if (include.Match(relativePath).Success) {
+                    foreach (var exclude in _excludePatterns) {
+                        if (exclude.Match(relativePath).Success) {
                             return false;
                         }
                     }

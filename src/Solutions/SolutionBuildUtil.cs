@@ -57,7 +57,7 @@ namespace Velvevio.Dottest.Tool.App.Solutions
                         }
                         if (info is IWebSiteProjectInfo)
                         {
-                            websites.Add(new ProjectBuilderInfo((IWebSiteProjectInfo)info));
+                            websites.Add(new ProjectBuilderInfo(info));
                             continue;
                         }
                         projects.Add(new ProjectBuilderInfo(info));
@@ -69,7 +69,7 @@ namespace Velvevio.Dottest.Tool.App.Solutions
 
                 IEnumerable<ISolutionBuilder> solutionBuilders = GetSolutionBuilders(configuration, usesFramework);
 
-                ISolutionBuilderInfo info1 = null;
+                ISolutionBuilderInfo rejectedSolution = null;
                 RestoreExecutor restoreExecutor = new RestoreExecutor(configuration, problemReporter);
                 if (solutionBuilders.Any())
                 {
@@ -78,9 +78,9 @@ namespace Velvevio.Dottest.Tool.App.Solutions
                         foreach (ISolutionBuilder builder in solutionBuilders)
                         {
                             LOG.Debug("Trying builder " + builder.Name + " ...");
-                            info1 = builder.ArePrerequisitesSatisfied(solutionBuilderInfo, configuration, console,
+                            rejectedSolution = builder.ArePrerequisitesSatisfied(solutionBuilderInfo, configuration, console,
                                 progress.Sub(1L));
-                            if (info1 == null)
+                            if (rejectedSolution == null)
                             {
                                 LOG.Debug("Builder " + builder.Name + " did not reject the soltion.");
                                 if(!builder.Name.Equals("dotnet Builder"))
@@ -111,7 +111,7 @@ namespace Velvevio.Dottest.Tool.App.Solutions
                             }
                             LOG.Debug("Builder " + builder.Name + " rejected this solution - prerequisites are not satisfied");
                         }
-                        if (info1 != null) // no builder found.
+                        if (rejectedSolution != null) // no builder found.
                         {
                             StringBuilder buffer = new StringBuilder();
                             CollectionUtil.ForEach(solutionBuilders.ToArray(),
@@ -120,7 +120,7 @@ namespace Velvevio.Dottest.Tool.App.Solutions
 
                             string problem = string.Format(Messages.BUILDERS_NOT_SUPPORT_SOLUTION, buffer);
                             problemReporter.ReportGenericProblemError(GenericProblemMessage.BuildErrorProblemType, problem,
-                                new string[] {info1.Name});
+                                new string[] {rejectedSolution.Name});
                         }
                     }
                 }
@@ -254,8 +254,8 @@ namespace Velvevio.Dottest.Tool.App.Solutions
                             delegate () { buffer.Append(", "); });
 
                         string problem = string.Format(Messages.BUILDERS_NOT_SUPPORT_PROJECTS, buffer);
-                        string[] projectLocations = unprocessedProjects.Select(info => info.Name).ToArray();
-                        problemReporter.ReportGenericProblemError(GenericProblemMessage.BuildErrorProblemType, problem, projectLocations);
+                        string[] projectNames = unprocessedProjects.Select(info => info.Name).ToArray();
+                        problemReporter.ReportGenericProblemError(GenericProblemMessage.BuildErrorProblemType, problem, projectNames);
                     }
                 }
                 else

@@ -202,9 +202,9 @@ namespace Velvevio.Dottest.Tool.App.Solutions
                         }
                         try
                         {
-                            var ct = GetRelationTags(progress.Sub());
+                            var relationTags = GetRelationTags(progress.Sub());
                             executionAnalyzer.AnalyzeSolution(
-                              solution, computer, solutionConfiguration, _executionListener, Console, ct, new SetupProblemReporter(JavaProcess), 
+                              solution, computer, solutionConfiguration, _executionListener, Console, relationTags, new SetupProblemReporter(JavaProcess), 
                               progress.Sub(taskWorkLeft));
                             UpdateAnalysisStatistics(executionAnalyzer);
                             if (!string.IsNullOrEmpty(executionAnalyzer.CoverageScopeFilePath))
@@ -233,8 +233,8 @@ namespace Velvevio.Dottest.Tool.App.Solutions
                             }
                             if (tiaScope == null || tiaScope.Any())
                             {
-                                var ct = GetRelationTags(progress.Sub());
-                                RunVSTestAnalyzer(solution, computer, solutionConfiguration, tiaScope, ct, progress.Sub(taskWorkLeft));
+                                var relationTags = GetRelationTags(progress.Sub());
+                                RunVSTestAnalyzer(solution, computer, solutionConfiguration, tiaScope, relationTags, progress.Sub(taskWorkLeft));
                             }
                         }
                         else
@@ -253,11 +253,11 @@ namespace Velvevio.Dottest.Tool.App.Solutions
 
         private IEnumerable<string> RunTestImpact(ISolutionDefinition solution)
         {
-            var itrReq = new ImpactedTestsRequestMessage();
-            itrReq.setReferenceCoverageFile(CommandLine.TiaReferenceCoveragePath);
-            itrReq.setReferenceReportFile(CommandLine.TiaReferenceReportPath);
-            itrReq.setSourcesRootDir(Path.GetDirectoryName(solution.SolutionPath));
-            ImpactedTestsResponseMessage response = JavaProcess.SendRequestWaitForResponse<ImpactedTestsRequestMessage, ImpactedTestsResponseMessage>(itrReq, TimeSpan.FromMinutes(5));
+            var impactedTestsRequest = new ImpactedTestsRequestMessage();
+            impactedTestsRequest.setReferenceCoverageFile(CommandLine.TiaReferenceCoveragePath);
+            impactedTestsRequest.setReferenceReportFile(CommandLine.TiaReferenceReportPath);
+            impactedTestsRequest.setSourcesRootDir(Path.GetDirectoryName(solution.SolutionPath));
+            ImpactedTestsResponseMessage response = JavaProcess.SendRequestWaitForResponse<ImpactedTestsRequestMessage, ImpactedTestsResponseMessage>(impactedTestsRequest, TimeSpan.FromMinutes(5));
             if (!response.getIsSuccessful())
             {
                 string message = Messages.TIA_INTERNAL_ERROR;
@@ -370,9 +370,9 @@ namespace Velvevio.Dottest.Tool.App.Solutions
         {
             try
             {
-                var requestTimeoutSec = TimeSpan.FromSeconds(Velvevio.Dottest.Common.RegistrySwitchesManager.GetRegistrySwitch("DotTest_Dtp", "RelationTagsRequestTimeoutSec", true, 15));
+                var requestTimeout = TimeSpan.FromSeconds(Velvevio.Dottest.Common.RegistrySwitchesManager.GetRegistrySwitch("DotTest_Dtp", "RelationTagsRequestTimeoutSec", true, 15));
                 RelationTagsRequestMessage request = new RelationTagsRequestMessage();
-                var tags = JavaProcess.SendRequestWaitForResponse<RelationTagsRequestMessage, RelationTagsResponseMessage>(request, requestTimeoutSec, progress.Sub(1))
+                var tags = JavaProcess.SendRequestWaitForResponse<RelationTagsRequestMessage, RelationTagsResponseMessage>(request, requestTimeout, progress.Sub(1))
                   .getTags();
                 if (tags != null && tags.Length > 0)
                 {

@@ -17,16 +17,16 @@ namespace Velvevio.Dottest.Tool.IISManager.RESTService
                 UpdateNumeratorFile(res, numeratorPath);
                 return res;
             }
-            string[] numeratorValue = File.ReadAllLines(numeratorPath);
+            string[] numeratorLines = File.ReadAllLines(numeratorPath);
 
-            if (numeratorValue.Length == 0)
+            if (numeratorLines.Length == 0)
             {
                 UpdateNumeratorFile(res, numeratorPath);
                 return res;
             }
 
             DateTime dt;
-            if (numeratorValue.Length >= 2 && DateTime.TryParse(numeratorValue[0], out dt))
+            if (numeratorLines.Length >= 2 && DateTime.TryParse(numeratorLines[0], out dt))
             {
                 if (dt < DateTime.Now.Date)
                 {
@@ -35,7 +35,7 @@ namespace Velvevio.Dottest.Tool.IISManager.RESTService
                 }
 
                 int last;
-                if (Int32.TryParse(numeratorValue[1], out last))
+                if (Int32.TryParse(numeratorLines[1], out last))
                 {
                     res = last + 1;
                     UpdateNumeratorFile(res, numeratorPath);

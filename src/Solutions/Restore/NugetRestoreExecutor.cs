@@ -43,10 +43,10 @@ namespace Velvevio.Dottest.Tool.App.Solutions.Restore {
         }
 
         public void Restore(string path, string packagesDirectory, IConsole console, IProgress progress) {
-            string verbosityEnum = _log.Level <= Level.TRACE ? "detailed" : "normal";
+            string verbosity = _log.Level <= Level.TRACE ? "detailed" : "normal";
             ProcessStartInfo info = new ProcessStartInfo() {
                 FileName = _nugetPath,
-                Arguments = " restore " + QuoteArgument(path) + " -Verbosity " + verbosityEnum + " -NonInteractive",
+                Arguments = " restore " + QuoteArgument(path) + " -Verbosity " + verbosity + " -NonInteractive",
                 CreateNoWindow = true,
             };
             if (!String.IsNullOrEmpty(packagesDirectory)) {
